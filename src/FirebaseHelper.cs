@@ -225,7 +225,7 @@ public class FirebaseHelper : MonoBehaviour
                     {
                         // The dependency status is stored directly in status, so it can end up
                         // holding a value other than the connection states.
-                        status = dependencystatus;
+                        status = (FirebaseStatus)dependencystatus;
                         GameUIManager.Toast.ShowWaring("Google Play services are needed for the game works correctly.");
                         UILogView.LogError("Firebase: Initialize " + dependencystatus);
                     }
@@ -345,7 +345,7 @@ public class FirebaseHelper : MonoBehaviour
                 List<Track> data = new List<Track>();
                 // An empty node counts as a fault. Children that fail to parse are logged and
                 // skipped, so the list can be shorter than ChildrenCount.
-                if (task.IsCompleted && task.Result.ChildrenCount > 0)
+                if (task.IsCompletedSuccessfully && task.Result.ChildrenCount > 0)
                 {
                     UILogView.Log("GetGameContent: IsCompleted" +"\n"+task.Result.Key+"\n"+ task.Result.GetRawJsonValue());
                     foreach (DataSnapshot childSnapshot in task.Result.Children)

@@ -1,4 +1,3 @@
-using PolyAndCode.UI;
 using DG.Tweening;
 using Firebase.Database;
 using System;
@@ -7,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 

@@ -2,7 +2,6 @@ using DG.Tweening;
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>

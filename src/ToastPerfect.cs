@@ -20,7 +20,7 @@ public class ToastPerfect : MonoBehaviour
 		instance = this;
 	}
 
-	public void Show(string value, float autoHide)
+	public void Show(string value, float autoHide = 3f)
 	{
 		this.elapsedTime = 0;
 		this.message.text = value;

@@ -1,0 +1,39 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Prints every message; in debug mode the last one is also put in logText. Works before any view
+/// exists.
+/// </summary>
+public class UILogView : MonoBehaviour
+{
+    static UILogView instance;
+
+    public Text logText;
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    public static void Log(object message, bool show = true)
+    {
+        Debug.Log(message);
+        Show(message, show);
+    }
+
+    public static void LogError(object message, bool show = true)
+    {
+        Debug.LogError(message);
+        Show(message, show);
+    }
+
+    static void Show(object message, bool show)
+    {
+        if (show && UIManager.isDebugMode && instance != null)
+        {
+            instance.logText.text = Convert.ToString(message);
+        }
+    }
+}
