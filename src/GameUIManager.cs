@@ -35,7 +35,14 @@ public class GameUIManager : MonoBehaviour
 
     void Awake()
     {
+        // Statics outlive a scene: a new one starts with no player data (Start loads it) and no
+        // track picked.
         instance = this;
+        userData = null;
+        curTrack = null;
+        curStage = null;
+        curStageView = null;
+        newTrackUnlock = 0;
         Toast = toast;
         MesBox = mesBox;
     }

@@ -190,7 +190,7 @@ public class PopupGameOver : MonoBehaviour
                 if (GameUIManager.curStage.unlockTemp < System.DateTime.Now.Ticks)
                 {
                     //Unlock new stage
-                    if (GameUIManager.newTrackUnlock <= GameUIManager.userData.tracks.Count(x => !string.IsNullOrEmpty(x.id)))
+                    if (GameUIManager.newTrackUnlock < GameUIManager.userData.tracks.Count(x => !string.IsNullOrEmpty(x.id)))
                     {
                         // A stage that is already unlocked is left alone so the toast never fires
                         // twice.

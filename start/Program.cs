@@ -53,7 +53,7 @@ public static class Program
                 break;
             case "slide":
                 var slider = Find<Slider>(words[1]);
-                if (slider != null)
+                if (slider != null && slider.interactable)
                     slider.value = float.Parse(words[2], CultureInfo.InvariantCulture);
                 else
                     Debug.Log(words[1] + " is not on screen");

@@ -135,7 +135,7 @@ public static class Scene
 
         var life = Anim(Go("LifeCanvas", c), UIAnimation.Group.Menu);
         gm.lifeCanvas = life;
-        life.gameObject.AddComponent<LifeCountdownHelper>().lifeText = Label("Lives", life.transform);
+        managerGo.AddComponent<LifeCountdownHelper>().lifeText = Label("Lives", life.transform);
 
         // Settings popup with two tabs
         var tabs = Go("SettingsPopup", c, false).AddComponent<UIPopupTabs>();
@@ -172,6 +172,7 @@ public static class Scene
         gm.touchPanel = Go("TouchPanel", c, false);
         gm.touchPanel.AddComponent<TouchPanelEventScript>();
         gm.pauseMenu = Anim(Go("PauseMenu", c, false), UIAnimation.Group.Popup);
+        Label("PauseTitle", gm.pauseMenu.transform, "Paused");
         Button("Resume", gm.pauseMenu.transform, gm.GameResume);
 
         // Game over
@@ -230,9 +231,9 @@ public static class Scene
         toast.message = Label("ToastText", toast.transform);
         toast.deActiveObject = Go("Blocker", c, false);
         gm.toast = toast;
-        var perfect = Go("ToastPerfect", c, false).AddComponent<ToastPerfect>();
-        perfect.anim = Anim(perfect.gameObject, UIAnimation.Group.Toast);
-        perfect.message = Label("PerfectText", perfect.transform);
+        var perfect = Go("ToastPerfect", c).AddComponent<ToastPerfect>();
+        perfect.anim = Anim(Go("PerfectPanel", perfect.transform, false), UIAnimation.Group.Toast);
+        perfect.message = Label("PerfectText", perfect.anim.transform);
 
         scene.SetActive(true);
         return scene;

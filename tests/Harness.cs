@@ -15,6 +15,7 @@ public class Game
     public Game(Action<string> beforeBuild = null)
     {
         Engine.Reset();
+        GameUIManager.newTrackUnlock = 0;
         Application.persistentDataPath = Directory.CreateTempSubdirectory("game").FullName;
         Debug.output = line => { lock (log) log.Add(line); };
         beforeBuild?.Invoke(Application.persistentDataPath);
@@ -41,4 +42,34 @@ public class Game
     }
 
     public static T Find<T>(string name) where T : Component => Engine.All<T>().First(c => c.name == name);
+
+    /// <summary>Runs frames (at most 10 s) until the carousel holds its cards: the database is read on other threads.</summary>
+    public Game Ready()
+    {
+        for (int i = 0; i < 600 && Cards == 0; i++)
+            Engine.Step();
+        return this;
+    }
+
+    /// <summary>A game reading the database document db.json of its data folder, written from json (null: none).</summary>
+    public static Game WithDatabase(string json, Action<string> beforeBuild = null)
+    {
+        string old = Environment.GetEnvironmentVariable("GAME_DATABASE");
+        try
+        {
+            return new Game(dir =>
+            {
+                beforeBuild?.Invoke(dir);
+                if (json != null)
+                    File.WriteAllText(Path.Combine(Application.persistentDataPath, "db.json"), json);
+                Environment.SetEnvironmentVariable("GAME_DATABASE", Path.Combine(Application.persistentDataPath, "db.json"));
+            }).Ready();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_DATABASE", old);
+        }
+    }
+
+    public static int Cards => StageListView.instance.uiListView.content.childCount;
 }

@@ -3,14 +3,14 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Linear, InQuad, OutQuad, InCubic, OutCubic, InBack, OutBack }
+    // OutQuad is DOTween's default ease.
+    public enum Ease { Linear, OutQuad, InCubic, OutCubic }
 
     public enum RotateMode { Fast, FastBeyond360 }
 
@@ -121,15 +121,11 @@ namespace DG.Tweening
 
         static float Evaluate(Ease ease, float t)
         {
-            const float s = 1.70158f;
             switch (ease)
             {
-                case Ease.InQuad: return t * t;
                 case Ease.OutQuad: return -t * (t - 2);
                 case Ease.InCubic: return t * t * t;
                 case Ease.OutCubic: t -= 1; return t * t * t + 1;
-                case Ease.InBack: return t * t * ((s + 1) * t - s);
-                case Ease.OutBack: t -= 1; return t * t * ((s + 1) * t + s) + 1;
                 default: return t;
             }
         }
@@ -176,7 +172,7 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        // Unclamped, so Back eases overshoot; progress 1 gives the end value exactly.
+        // Progress 1 gives the end value exactly.
         static Vector3 Lerp(Vector3 a, Vector3 b, float p) => p == 1f ? b : a + (b - a) * p;
         static float Lerp(float a, float b, float p) => p == 1f ? b : a + (b - a) * p;
         static Color Lerp(Color a, Color b, float p) => new Color(Lerp(a.r, b.r, p), Lerp(a.g, b.g, p), Lerp(a.b, b.b, p), Lerp(a.a, b.a, p));
@@ -243,20 +239,6 @@ namespace DG.Tweening
             {
                 var from = target.color;
                 return p => target.color = Lerp(from, endValue, p);
-            });
-        }
-
-        public static Tweener DOFade(this Graphic target, float endValue, float duration)
-        {
-            return new Tweener(target, duration, () =>
-            {
-                var from = target.color.a;
-                return p =>
-                {
-                    var c = target.color;
-                    c.a = Lerp(from, endValue, p);
-                    target.color = c;
-                };
             });
         }
     }

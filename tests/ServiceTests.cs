@@ -1,0 +1,334 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using CalneLor;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using Xunit;
+
+public class ServiceTests
+{
+    /// <summary>HTTP on 127.0.0.1: answers by the last part of the path (404 when unknown), so as the proxy it answers the check URL.</summary>
+    sealed class Server : IDisposable
+    {
+        readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]> { [""] = new byte[] { 1 } };
+        public int Requests;
+        public string Url => "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
+
+        public Server()
+        {
+            listener.Start();
+            Task.Run(() =>
+            {
+                try
+                {
+                    while (true)
+                        using (var client = listener.AcceptTcpClient())
+                        {
+                            var stream = client.GetStream();
+                            var reader = new StreamReader(stream);
+                            var path = reader.ReadLine().Split(' ')[1];
+                            while (reader.ReadLine() is { Length: > 0 }) { }
+                            Requests++;
+                            bool found = Files.TryGetValue(path.Substring(path.LastIndexOf('/') + 1), out var body);
+                            body ??= new byte[0];
+                            stream.Write(Encoding.ASCII.GetBytes($"HTTP/1.1 {(found ? "200 OK" : "404 Not Found")}\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n"));
+                            stream.Write(body);
+                        }
+                }
+                catch (Exception) { }
+            });
+        }
+
+        public void Dispose() => listener.Stop();
+    }
+
+    static void Proxied(string proxy, Action action)
+    {
+        var old = HttpClient.DefaultProxy;
+        HttpClient.DefaultProxy = new WebProxy(proxy);
+        try { action(); }
+        finally { HttpClient.DefaultProxy = old; }
+    }
+
+    static string ClosedUrl()
+    {
+        using (var s = new Server())
+            return s.Url;
+    }
+
+    static bool? Check(Game game, string proxy)
+    {
+        bool? result = null;
+        Proxied(proxy, () =>
+        {
+            ConnectionHelper.Check(r => result = r);
+            game.Do("wait 0.1");
+        });
+        return result;
+    }
+
+    static byte[] Wav(int samples)
+    {
+        var b = new MemoryStream();
+        var w = new BinaryWriter(b);
+        w.Write("RIFF"u8); w.Write(36 + samples * 2); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1);
+        w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16); w.Write("data"u8); w.Write(samples * 2);
+        for (int i = 0; i < samples; i++)
+            w.Write((short)(i % 16 * 1000));
+        return b.ToArray();
+    }
+
+    static (object value, int code) Get(Game game, Func<Action<object, int>, IEnumerator> call)
+    {
+        var got = (value: (object)null, code: 0);
+        AssetBundlesHelper.instance.StartCoroutine(call((v, c) => got = (v, c)));
+        game.Do("wait 0.1");
+        return got;
+    }
+
+    static (string, int) Hex((object value, int code) got) => (Convert.ToHexString((byte[])got.value), got.code);
+
+    [Fact]
+    public void RewardedAdChecksTheConnectionFirst()
+    {
+        var game = new Game();
+        var ad = Game.Find<PresentAdReward>("IAPWatch");
+        int finished = 0, skipped = 0;
+        ad.OnFinishedEvent.AddListener(() => finished++);
+        ad.OnSkippedEventEvent.AddListener(() => skipped++);
+        using (var server = new Server())
+            Proxied(server.Url, () => { ad.ShowAdsReward(); game.Do("wait 0.1"); });
+        Assert.Equal((1, 0), (finished, skipped));
+        Assert.True(game.Saw("[ads] video zone=rewardedVideo"));
+        Proxied(ClosedUrl(), () => { ad.ShowAdsReward(); game.Do("wait 0.1"); });
+        Assert.Equal((1, 0), (finished, skipped));
+        Assert.Single(game.Log, l => l.StartsWith("[ads]"));
+        Assert.Contains("No intetnet connection!", game.Look());
+    }
+
+    [Fact]
+    public void SkippableAdRewardsOnlyAFinishedView()
+    {
+        var game = new Game();
+        var ad = Game.Find<PopupGameOver>("GameOver").adsSkip;
+        var events = new List<string>();
+        ad.OnFinishedEvent.AddListener(() => events.Add("finished"));
+        ad.OnSkippedEventEvent.AddListener(() => events.Add("skipped"));
+        foreach (var result in new[] { ShowResult.Skipped, ShowResult.Failed, ShowResult.Finished })
+        {
+            AdManager.instance.result = result;
+            ad.ShowAdsCanSkip();
+        }
+        Assert.Equal(new[] { "skipped", "skipped", "finished" }, events);
+        Assert.Equal(3, game.Log.Count(l => l == "[ads] video zone=video"));
+    }
+
+    [Fact]
+    public void AnalyticsEventsArePrinted()
+    {
+        var game = new Game();
+        game.Do("swipe 1", "wait 1");
+        var analytics = AnalyticsHelper.instance;
+        GameUIManager.curStage.totalPlay = 4;
+        analytics.GameOver("Show 50%");
+        analytics.ShowAd("Unlock Show");
+        GameUIManager.curTrack = null;
+        GameUIManager.curStage = null;
+        analytics.GameOver("Show 0%");
+        game.Do("click Settings", "wait 0.5", "click ResetData", "wait 0.5", "click MesOk", "wait 0.5");
+        Assert.True(game.Saw("[Analytics] Reset PlayerData event=Click"));
+        Assert.True(game.Saw("[Analytics] GameOver stage=Second Wind event=Show 50% totalPlay=4 totalTime=0"));
+        Assert.True(game.Saw("[Analytics] ShowAd stage=Second Wind event=Unlock Show"));
+        Assert.True(game.Saw("[Analytics] GameOver stage=unkown event=Show 0% totalPlay=0 totalTime=0"));
+    }
+
+    [Fact]
+    public void StoredUserDataLoadsBackAndAMissingOrBadFileIsNull()
+    {
+        var game = new Game();
+        var data = GameUIManager.userData;
+        data.currentLife = 7;
+        data.stages[0].rank = 3;
+        StorageHelper.SaveData<UserData>("copy", data);
+        data.currentLife = 9;
+        StorageHelper.SaveData<UserData>("copy", data);
+        var back = (UserData)StorageHelper.LoadData<UserData>("copy");
+        Assert.Equal((9, 3, data.tracks.Count, data.tracks[1].name), (back.currentLife, back.stages[0].rank, back.tracks.Count, back.tracks[1].name));
+        Assert.Null(StorageHelper.LoadData<UserData>("none"));
+        Assert.True(game.Saw("LoadData: Done: none NOT found"));
+        File.WriteAllText(Application.persistentDataPath + "/bad.gd", "not a record");
+        Assert.Null(StorageHelper.LoadData<UserData>("bad"));
+    }
+
+    [Fact]
+    public void ConnectionCheckIsTrueWhenTheCheckUrlAnswers()
+    {
+        var game = new Game();
+        using (var server = new Server())
+        {
+            Assert.True(Check(game, server.Url));
+            Assert.Equal((ConnectionStage.IsConnected, 1), (ConnectionHelper.instance.stage, server.Requests));
+        }
+    }
+
+    [Fact]
+    public void ConnectionCheckIsFalseWhenTheCheckUrlFailsOrTheNetworkIsOff()
+    {
+        var game = new Game();
+        Assert.False(Check(game, ClosedUrl()));
+        Assert.Equal(ConnectionStage.IsDisconnected, ConnectionHelper.instance.stage);
+        using (var server = new Server())
+        {
+            server.Files.Clear();
+            Assert.False(Check(game, server.Url));
+            Application.internetReachability = NetworkReachability.NotReachable;
+            try { Assert.False(Check(game, server.Url)); }
+            finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+            Assert.Equal(1, server.Requests);
+        }
+    }
+
+    [Fact]
+    public void ContentIsDownloadedCachedAndLoadedLocally()
+    {
+        var game = new Game();
+        var helper = AssetBundlesHelper.instance;
+        var progress = new List<(float, float, float)>();
+        AssetBundlesHelper.AssetDownloadProgressAction onProgress = (p, s, e) => progress.Add((p, s, e));
+        AssetBundlesHelper.OnAssetDownloadProgress += onProgress;
+        try
+        {
+            using (var server = new Server())
+            {
+                server.Files["song.wav"] = Wav(4000);
+                server.Files["notes.mid"] = "MThd"u8.ToArray();
+                var song = Get(game, r => helper.DoGetContent<AudioClip>(server.Url + "song.wav", "song.wav", r, 0.2f, 1));
+                Assert.Equal((0.5f, 1), (((AudioClip)song.value).length, song.code));
+                Assert.Equal((1f, 0.2f, 0.75f), progress.Last());
+                Assert.Equal(("4D546864", 1), Hex(Get(game, r => helper.DoGetContent<byte[]>(server.Url + "notes.mid", "notes.mid", r))));
+                Assert.Equal(2, server.Requests);
+            }
+            Assert.True(helper.IsCached("notes.mid"));
+            Assert.Equal(("4D546864", 1), Hex(Get(game, r => helper.DoGetContent<byte[]>("http://127.0.0.1:1/notes.mid", "notes.mid", r, 0.2f, 1))));
+            Assert.Equal((1f, 0.2f, 1f), progress.Last());
+            helper.Delete("notes.mid");
+            Assert.False(helper.IsCached("notes.mid"));
+        }
+        finally
+        {
+            AssetBundlesHelper.OnAssetDownloadProgress -= onProgress;
+        }
+    }
+
+    static byte[] Zip(params (string name, byte[] bytes)[] entries)
+    {
+        var m = new MemoryStream();
+        using (var zip = new ZipArchive(m, ZipArchiveMode.Create))
+            foreach (var (name, bytes) in entries)
+                using (var s = zip.CreateEntry(name).Open())
+                    s.Write(bytes);
+        return m.ToArray();
+    }
+
+    [Fact]
+    public void AssetsComeFromACachedBundle()
+    {
+        var game = new Game();
+        var helper = AssetBundlesHelper.instance;
+        string url;
+        AssetBundle bundle = null;
+        using (var server = new Server())
+        {
+            url = server.Url + "pack.zip";
+            server.Files["pack.zip"] = Zip(("Assets/Sounds/Beep.wav", Wav(800)), ("Assets/Midi/tune.bytes", new byte[] { 1, 2 }));
+            var beep = Get(game, r => helper.DoGetAsset<AudioClip>(url, 1, "beep", r));
+            Assert.Equal(("Beep", 0.1f, 1), (((AudioClip)beep.value).name, ((AudioClip)beep.value).length, beep.code));
+            Assert.True(helper.IsCached(url, 1));
+            Assert.False(helper.IsCached(url, 2));
+        }
+        helper.GetAssetBundle(url, 1, (b, c) => bundle = c == 1 ? b : null);
+        game.Do("wait 0.1");
+        Assert.Equal(new[] { "assets/sounds/beep.wav", "assets/midi/tune.bytes" }, bundle.GetAllAssetNames());
+        var tune = Get(game, r => helper.DoGetAsset<TextAsset>(url, 1, "tune", r));
+        Assert.Equal(("0102", 1), Hex((((TextAsset)tune.value).bytes, tune.code)));
+    }
+
+    [Fact]
+    public void FailedDownloadsGiveTheirCodesAndCacheNothing()
+    {
+        var game = new Game();
+        var helper = AssetBundlesHelper.instance;
+        using (var server = new Server())
+        {
+            server.Files["noise.wav"] = new byte[] { 1, 2, 3 };
+            server.Files["pack.zip"] = Zip(("a/beep.wav", Wav(80)));
+            Assert.Equal((null, 3), Get(game, r => helper.DoGetContent<byte[]>(server.Url + "gone.mid", "gone.mid", r)));
+            Assert.False(helper.IsCached("gone.mid"));
+            Assert.Equal((null, 2), Get(game, r => helper.DoGetContent<byte[]>("http://no.such.host.invalid/a.mid", "a.mid", r)));
+            Assert.Equal((null, 6), Get(game, r => helper.DoGetContent<AudioClip>(server.Url + "noise.wav", "noise.wav", r)));
+            Assert.False(helper.IsCached("noise.wav"));
+            Assert.Equal((null, 3), Get(game, r => helper.DoGetAsset<AudioClip>(server.Url + "gone.zip", 1, "beep", r)));
+            Assert.False(helper.IsCached(server.Url + "gone.zip", 1));
+            Assert.Equal((null, 5), Get(game, r => helper.DoGetAsset<AudioClip>(server.Url + "pack.zip", 1, "boop", r)));
+        }
+    }
+
+    [Fact]
+    public void DemoSceneMakesItsFiveCalls()
+    {
+        var log = new List<string>();
+        Engine.Reset();
+        Debug.output = log.Add;
+        Program.Main(new[] { "demo" });
+        Assert.Equal(new[] { "Initialize", "CacheInterstitial", "InitGCM YOUR_GCM_SENDER_ID", "TrackEvent login", "OpenInterstitial" },
+            log.Select(l => l.Replace("[CalneLor] ", "")));
+    }
+
+    [Fact]
+    public void BannerViewsAttachDetachAndDetachWhenDestroyed()
+    {
+        var log = new List<string>();
+        Engine.Reset();
+        Debug.output = log.Add;
+        var host = new GameObject("Ads").AddComponent<DontDestroy>();
+        var container = new AdContainer("home", new[] { 5, 7 });
+        var items = new[] { container.PopAd(), container.PopAd() };
+        Assert.Equal(new[] { 5, 7 }, items.Select(i => i.itemId));
+        Assert.True(container.isAdEmpty());
+        Assert.Null(container.PopAd());
+        var view = BannerView.CreateOn(host, items[0], new BannerPosition(BannerAlign.BottomCenter, 4));
+        Assert.Same(view, host.GetComponent<BannerView>());
+        view.Attach();
+        Assert.Equal(new[] { view }, CalneLorManager.AttachedViews);
+        view.Detach();
+        Assert.Empty(CalneLorManager.AttachedViews);
+        var other = BannerView.CreateOn(host, items[1], new BannerPosition(BannerAlign.TopLeft, 1, 2, 3, 4));
+        other.Attach();
+        UnityEngine.Object.Destroy(other);
+        Engine.Step();
+        Assert.Empty(CalneLorManager.AttachedViews);
+        Assert.Equal("[CalneLor] DetachBannerView home/7 TopLeft auto", log.Last());
+        var p = other.GetBannerPosition().padding;
+        Assert.Equal((1, 2, 3, 4), (p.left, p.top, p.right, p.bottom));
+        Assert.Equal(4, view.GetBannerPosition().padding.bottom);
+        Assert.Equal(0, new BannerPosition(BannerAlign.Center).padding.top);
+        var banner = AdDimension.Banner;
+        banner.placementWidth = 1;
+        Assert.Equal((320, 50, 100, 250), (AdDimension.Banner.placementWidth, AdDimension.Banner.placementHeight,
+            AdDimension.LargeBanner.placementHeight, AdDimension.MediumRectAngle.placementHeight));
+        RequestBannerAdCallback callback = (code, item) => { };
+        var request = new AdRequest("home", banner, callback);
+        Assert.NotEqual(request.GetUUID(), new AdRequest("home", banner, callback).GetUUID());
+        Assert.Equal(("home", banner, callback), (request.GetPlacement(), request.GetAdDimension(), request.GetCallback()));
+    }
+}
