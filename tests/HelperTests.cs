@@ -11,10 +11,11 @@ public class HelperTests
         var game = new Game();
         game.Do("click Settings", "wait 0.5", "click ShareGame", "wait 0.1", "click Rate", "click Feedback", "click Call", "click Website", "click Quit");
         var shot = Application.persistentDataPath + "/screenshot.png";
+        var store = "http://play.google.com/store/apps/details?id=com.example.rhythm";
         Assert.True(File.Exists(shot));
-        Assert.True(game.Saw("[Android] startActivity chooser \"RhythmGame - Are you better than me at this game? Download now:\n" +
-            "http://play.google.com/store/apps/details?id=com.example.rhythm\" action=ACTION_SEND type=image/png EXTRA_STREAM=file://" + shot));
-        foreach (var url in new[] { "http://play.google.com/store/apps/details?id=com.example.rhythm",
+        Assert.True(game.Saw("[Android] startActivity chooser \"RhythmGame - Are you better than me at this game? Download now:\n" + store +
+            "\" action=ACTION_SEND type=image/png EXTRA_STREAM=file://" + shot));
+        foreach (var url in new[] { store,
             "mailto:support@mail.example?cc=team@mail.example&subject=Feedback%20from%20RhythmGame&body=Please%20enter", "tel://0123456789", "http://www.example.com" })
             Assert.True(game.Saw("[Application.OpenURL] " + url), url);
         Assert.True(game.Saw("[Application.Quit]"));
@@ -35,7 +36,7 @@ public class HelperTests
     }
 
     [Fact]
-    public void UiResetsFollowsTheContainerAndTheOrientation()
+    public void UiResetHidesAllButToastsAndOrientationFollowsTheScreen()
     {
         var game = new Game();
         var ui = UIManager.instance;
@@ -47,13 +48,6 @@ public class HelperTests
         Assert.Contains(groups, a => a.name == "SettingsPopup");
         Assert.All(groups, a => Assert.False(a.gameObject.activeSelf || a.state != UIAnimation.State.IsHide, a.name));
         Assert.Equal(UIAnimation.State.IsShow, UIManager.listToast["Toast"].state);
-
-        int changes = 0;
-        ui.OnSizeChanged += () => changes++;
-        game.Do("wait 0.1");
-        Game.Find<RectTransform>("Container").sizeDelta = new Vector2(1920, 1080);
-        game.Do("wait 0.1");
-        Assert.Equal((1, new Vector2(1920, 1080)), (changes, UIManager.uiScreenRect.size));
 
         try
         {
@@ -69,6 +63,18 @@ public class HelperTests
         {
             Screen.orientation = ScreenOrientation.Portrait;
         }
+    }
+
+    [Fact]
+    public void SizeChangeOfTheContainerIsReported()
+    {
+        var game = new Game();
+        int changes = 0;
+        UIManager.instance.OnSizeChanged += () => changes++;
+        game.Do("wait 0.1");
+        Game.Find<RectTransform>("Container").sizeDelta = new Vector2(1920, 1080);
+        game.Do("wait 0.1");
+        Assert.Equal((1, new Vector2(1920, 1080)), (changes, UIManager.uiScreenRect.size));
     }
 
     [Fact]

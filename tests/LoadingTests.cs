@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -11,7 +10,7 @@ using Xunit;
 
 public class LoadingTests
 {
-    /// <summary>Answers GET path from files, else 404; counts requests.</summary>
+    /// <summary>Answers a GET with the bytes of its path, else 404, and keeps the paths asked.</summary>
     sealed class Server : IDisposable
     {
         readonly HttpListener http = new HttpListener();
@@ -133,6 +132,17 @@ public class LoadingTests
         stage.totalPlay = 9;
         game.Do("click card", "wait 0.2");
         Assert.True(Card.imageLoad.fillAmount > 0);
+    }
+
+    [Fact]
+    public void WithoutLivesPickingATrackOpensTheShopInsteadOfLoading()
+    {
+        var game = new Game().Ready();
+        GameUIManager.userData.currentLife = 0;
+        game.Do("click card", "wait 0.5");
+        Assert.Contains("[IAPTitle] Thank you for playing our game!", game.Look());
+        Assert.Equal(0, Card.imageLoad.fillAmount);
+        Assert.False(GameUIManager.Toast.deActiveObject.activeSelf);
     }
 
     [Fact]

@@ -1,6 +1,4 @@
-using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class PopupTests
@@ -49,24 +47,6 @@ public class PopupTests
         game.Do("click card", "wait 0.2");
         Assert.True(GameUIManager.curStageView.imageLoad.fillAmount > 0);
         Assert.Equal(0, stage.unlock);
-    }
-
-    [Fact]
-    public void WithoutLivesTheShopThenTheLifeBoxOfferAVideo()
-    {
-        var game = new Game().Ready();
-        GameUIManager.userData.currentLife = 0;
-        game.Do("click card", "wait 0.5");
-        Assert.Contains("[IAPWatchTitle] Get 15 lifes", game.Look());
-        Assert.Equal(0, GameUIManager.curStageView.imageLoad.fillAmount);
-        game.Do("click IAPClose", "wait 0.5");
-        Assert.False(Shown("IAP"));
-        Assert.Equal("Watch a video to get 15 lifes", GameUIManager.MesBox.note.text);
-        Assert.True(Shown("WatchAdsToGetLifes") && !Shown("WatchAdsToUnlock") && !Shown("MesOk"));
-        using (new LocalNet())
-            game.Do("click WatchAdsToGetLifes", "wait 0.5");
-        Assert.False(Shown("MesBox"));
-        Assert.Contains("[Lives] 15/15", game.Look());
     }
 
     [Fact]

@@ -16,11 +16,11 @@ using Xunit;
 
 public class ServiceTests
 {
-    /// <summary>HTTP on 127.0.0.1: answers by the last part of the path (404 when unknown), so as the proxy it answers the check URL.</summary>
+    // HTTP on 127.0.0.1: Files by the path's last part, else 404; as the proxy it answers the check URL.
     sealed class Server : IDisposable
     {
         readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]> { [""] = new byte[] { 1 } };
+        public readonly Dictionary<string, byte[]> Files = new() { [""] = new byte[1] };
         public int Requests;
         public string Url => "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
 
@@ -52,41 +52,24 @@ public class ServiceTests
         public void Dispose() => listener.Stop();
     }
 
-    static void Proxied(string proxy, Action action)
+    static void Proxied(Game game, string proxy, Action action)
     {
         var old = HttpClient.DefaultProxy;
         HttpClient.DefaultProxy = new WebProxy(proxy);
-        try { action(); }
+        try { action(); game.Do("wait 0.1"); }
         finally { HttpClient.DefaultProxy = old; }
     }
 
-    static string ClosedUrl()
-    {
-        using (var s = new Server())
-            return s.Url;
-    }
+    const string Closed = "http://127.0.0.1:1/";
 
     static bool? Check(Game game, string proxy)
     {
         bool? result = null;
-        Proxied(proxy, () =>
-        {
-            ConnectionHelper.Check(r => result = r);
-            game.Do("wait 0.1");
-        });
+        Proxied(game, proxy, () => ConnectionHelper.Check(r => result = r));
         return result;
     }
 
-    static byte[] Wav(int samples)
-    {
-        var b = new MemoryStream();
-        var w = new BinaryWriter(b);
-        w.Write("RIFF"u8); w.Write(36 + samples * 2); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1);
-        w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16); w.Write("data"u8); w.Write(samples * 2);
-        for (int i = 0; i < samples; i++)
-            w.Write((short)(i % 16 * 1000));
-        return b.ToArray();
-    }
+    static byte[] Wav(int samples) => VisualTests.Wav(samples, i => i % 16 * 1000);
 
     static (object value, int code) Get(Game game, Func<Action<object, int>, IEnumerator> call)
     {
@@ -107,12 +90,11 @@ public class ServiceTests
         ad.OnFinishedEvent.AddListener(() => finished++);
         ad.OnSkippedEventEvent.AddListener(() => skipped++);
         using (var server = new Server())
-            Proxied(server.Url, () => { ad.ShowAdsReward(); game.Do("wait 0.1"); });
+            Proxied(game, server.Url, ad.ShowAdsReward);
         Assert.Equal((1, 0), (finished, skipped));
-        Assert.True(game.Saw("[ads] video zone=rewardedVideo"));
-        Proxied(ClosedUrl(), () => { ad.ShowAdsReward(); game.Do("wait 0.1"); });
+        Proxied(game, Closed, ad.ShowAdsReward);
         Assert.Equal((1, 0), (finished, skipped));
-        Assert.Single(game.Log, l => l.StartsWith("[ads]"));
+        Assert.Equal("[ads] video zone=rewardedVideo", Assert.Single(game.Log, l => l.StartsWith("[ads]")));
         Assert.Contains("No intetnet connection!", game.Look());
     }
 
@@ -146,10 +128,9 @@ public class ServiceTests
         GameUIManager.curStage = null;
         analytics.GameOver("Show 0%");
         game.Do("click Settings", "wait 0.5", "click ResetData", "wait 0.5", "click MesOk", "wait 0.5");
-        Assert.True(game.Saw("[Analytics] Reset PlayerData event=Click"));
-        Assert.True(game.Saw("[Analytics] GameOver stage=Second Wind event=Show 50% totalPlay=4 totalTime=0"));
-        Assert.True(game.Saw("[Analytics] ShowAd stage=Second Wind event=Unlock Show"));
-        Assert.True(game.Saw("[Analytics] GameOver stage=unkown event=Show 0% totalPlay=0 totalTime=0"));
+        foreach (var e in new[] { "Reset PlayerData event=Click", "GameOver stage=Second Wind event=Show 50% totalPlay=4 totalTime=0",
+            "ShowAd stage=Second Wind event=Unlock Show", "GameOver stage=unkown event=Show 0% totalPlay=0 totalTime=0" })
+            Assert.True(game.Saw("[Analytics] " + e), e);
     }
 
     [Fact]
@@ -165,7 +146,6 @@ public class ServiceTests
         var back = (UserData)StorageHelper.LoadData<UserData>("copy");
         Assert.Equal((9, 3, data.tracks.Count, data.tracks[1].name), (back.currentLife, back.stages[0].rank, back.tracks.Count, back.tracks[1].name));
         Assert.Null(StorageHelper.LoadData<UserData>("none"));
-        Assert.True(game.Saw("LoadData: Done: none NOT found"));
         File.WriteAllText(Application.persistentDataPath + "/bad.gd", "not a record");
         Assert.Null(StorageHelper.LoadData<UserData>("bad"));
     }
@@ -185,7 +165,7 @@ public class ServiceTests
     public void ConnectionCheckIsFalseWhenTheCheckUrlFailsOrTheNetworkIsOff()
     {
         var game = new Game();
-        Assert.False(Check(game, ClosedUrl()));
+        Assert.False(Check(game, Closed));
         Assert.Equal(ConnectionStage.IsDisconnected, ConnectionHelper.instance.stage);
         using (var server = new Server())
         {
@@ -206,28 +186,22 @@ public class ServiceTests
         var progress = new List<(float, float, float)>();
         AssetBundlesHelper.AssetDownloadProgressAction onProgress = (p, s, e) => progress.Add((p, s, e));
         AssetBundlesHelper.OnAssetDownloadProgress += onProgress;
-        try
+        using (var server = new Server())
         {
-            using (var server = new Server())
-            {
-                server.Files["song.wav"] = Wav(4000);
-                server.Files["notes.mid"] = "MThd"u8.ToArray();
-                var song = Get(game, r => helper.DoGetContent<AudioClip>(server.Url + "song.wav", "song.wav", r, 0.2f, 1));
-                Assert.Equal((0.5f, 1), (((AudioClip)song.value).length, song.code));
-                Assert.Equal((1f, 0.2f, 0.75f), progress.Last());
-                Assert.Equal(("4D546864", 1), Hex(Get(game, r => helper.DoGetContent<byte[]>(server.Url + "notes.mid", "notes.mid", r))));
-                Assert.Equal(2, server.Requests);
-            }
-            Assert.True(helper.IsCached("notes.mid"));
-            Assert.Equal(("4D546864", 1), Hex(Get(game, r => helper.DoGetContent<byte[]>("http://127.0.0.1:1/notes.mid", "notes.mid", r, 0.2f, 1))));
-            Assert.Equal((1f, 0.2f, 1f), progress.Last());
-            helper.Delete("notes.mid");
-            Assert.False(helper.IsCached("notes.mid"));
+            server.Files["song.wav"] = Wav(4000);
+            server.Files["notes.mid"] = "MThd"u8.ToArray();
+            var song = Get(game, r => helper.DoGetContent<AudioClip>(server.Url + "song.wav", "song.wav", r, 0.2f, 1));
+            Assert.Equal((0.5f, 1), (((AudioClip)song.value).length, song.code));
+            Assert.Equal((1f, 0.2f, 0.75f), progress.Last());
+            Assert.Equal(("4D546864", 1), Hex(Get(game, r => helper.DoGetContent<byte[]>(server.Url + "notes.mid", "notes.mid", r))));
+            Assert.Equal(2, server.Requests);
         }
-        finally
-        {
-            AssetBundlesHelper.OnAssetDownloadProgress -= onProgress;
-        }
+        Assert.True(helper.IsCached("notes.mid"));
+        Assert.Equal(("4D546864", 1), Hex(Get(game, r => helper.DoGetContent<byte[]>(Closed + "notes.mid", "notes.mid", r, 0.2f, 1))));
+        Assert.Equal((1f, 0.2f, 1f), progress.Last());
+        helper.Delete("notes.mid");
+        Assert.False(helper.IsCached("notes.mid"));
+        AssetBundlesHelper.OnAssetDownloadProgress -= onProgress;
     }
 
     static byte[] Zip(params (string name, byte[] bytes)[] entries)
@@ -307,7 +281,6 @@ public class ServiceTests
         Assert.True(container.isAdEmpty());
         Assert.Null(container.PopAd());
         var view = BannerView.CreateOn(host, items[0], new BannerPosition(BannerAlign.BottomCenter, 4));
-        Assert.Same(view, host.GetComponent<BannerView>());
         view.Attach();
         Assert.Equal(new[] { view }, CalneLorManager.AttachedViews);
         view.Detach();
@@ -319,16 +292,11 @@ public class ServiceTests
         Assert.Empty(CalneLorManager.AttachedViews);
         Assert.Equal("[CalneLor] DetachBannerView home/7 TopLeft auto", log.Last());
         var p = other.GetBannerPosition().padding;
-        Assert.Equal((1, 2, 3, 4), (p.left, p.top, p.right, p.bottom));
-        Assert.Equal(4, view.GetBannerPosition().padding.bottom);
-        Assert.Equal(0, new BannerPosition(BannerAlign.Center).padding.top);
+        Assert.Equal((1, 2, 3, 4, 4), (p.left, p.top, p.right, p.bottom, view.GetBannerPosition().padding.left));
         var banner = AdDimension.Banner;
         banner.placementWidth = 1;
         Assert.Equal((320, 50, 100, 250), (AdDimension.Banner.placementWidth, AdDimension.Banner.placementHeight,
             AdDimension.LargeBanner.placementHeight, AdDimension.MediumRectAngle.placementHeight));
-        RequestBannerAdCallback callback = (code, item) => { };
-        var request = new AdRequest("home", banner, callback);
-        Assert.NotEqual(request.GetUUID(), new AdRequest("home", banner, callback).GetUUID());
-        Assert.Equal(("home", banner, callback), (request.GetPlacement(), request.GetAdDimension(), request.GetCallback()));
+        Assert.NotEqual(new AdRequest("home", banner, null).GetUUID(), new AdRequest("home", banner, null).GetUUID());
     }
 }

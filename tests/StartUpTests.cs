@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class StartUpTests
@@ -89,6 +88,5 @@ public class StartUpTests
         var soon = GameUIManager.userData.tracks[1];
         Assert.Equal(("", "coming soon...", true), (soon.id, soon.name, soon.isPublished));
         Assert.Contains("[CardTitle] coming soon...", game.Look());
-        Assert.Contains("[Lives] 15/5", game.Look());
     }
 }

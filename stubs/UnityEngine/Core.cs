@@ -477,9 +477,11 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var go in objects.ToList())
+            {
                 go.destroyed = true;
-            foreach (var c in behaviours.Concat<Component>(colliders))
-                c.destroyed = true;
+                foreach (var c in go.components)
+                    c.destroyed = true;
+            }
             objects.Clear();
             behaviours.Clear();
             colliders.Clear();
