@@ -21,6 +21,7 @@ public class Game
         beforeBuild?.Invoke(Application.persistentDataPath);
         Scene.Build();
         Engine.Run(1);
+        Ready();
     }
 
     public void Do(params string[] commands)
@@ -44,11 +45,10 @@ public class Game
     public static T Find<T>(string name) where T : Component => Engine.All<T>().First(c => c.name == name);
 
     /// <summary>Runs frames (at most 10 s) until the carousel holds its cards: the database is read on other threads.</summary>
-    public Game Ready()
+    void Ready()
     {
         for (int i = 0; i < 600 && Cards == 0; i++)
             Engine.Step();
-        return this;
     }
 
     /// <summary>A game reading the database document db.json of its data folder, written from json (null: none).</summary>
@@ -63,7 +63,7 @@ public class Game
                 if (json != null)
                     File.WriteAllText(Path.Combine(Application.persistentDataPath, "db.json"), json);
                 Environment.SetEnvironmentVariable("GAME_DATABASE", Path.Combine(Application.persistentDataPath, "db.json"));
-            }).Ready();
+            });
         }
         finally
         {

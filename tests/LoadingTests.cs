@@ -57,7 +57,7 @@ public class LoadingTests
     [Fact]
     public void PickingATrackFillsTheBarAndOpensGamePlay()
     {
-        var game = new Game().Ready();
+        var game = new Game();
         game.Do("click card", "wait 0.2");
         float bar = Card.imageLoad.fillAmount;
         Assert.True(bar > 0 && bar < 1);
@@ -120,7 +120,7 @@ public class LoadingTests
     [Fact]
     public void TheRatePromptComesEveryFifthPlayUntilRated()
     {
-        var game = new Game().Ready();
+        var game = new Game();
         var stage = GameUIManager.userData.stages[0];
         stage.totalPlay = 4;
         game.Do("click card", "wait 1");
@@ -137,7 +137,7 @@ public class LoadingTests
     [Fact]
     public void WithoutLivesPickingATrackOpensTheShopInsteadOfLoading()
     {
-        var game = new Game().Ready();
+        var game = new Game();
         GameUIManager.userData.currentLife = 0;
         game.Do("click card", "wait 0.5");
         Assert.Contains("[IAPTitle] Thank you for playing our game!", game.Look());

@@ -8,7 +8,7 @@ public class MenuTests
     [Fact]
     public void SettingsSwitchSoundMusicAndCameraEffects()
     {
-        var game = new Game().Ready();
+        var game = new Game();
         var ui = UIManager.instance;
         int Clicks() => game.Log.Count(l => l == "[audio] play click");
         ui.PlaySound("");
@@ -37,7 +37,7 @@ public class MenuTests
     [Fact]
     public void ElevenTapsOnTheVersionUnlockDebugMode()
     {
-        var game = new Game().Ready();
+        var game = new Game();
         var log = Game.Find<Text>("Log");
         void Tap(int n)
         {
@@ -71,7 +71,7 @@ public class MenuTests
     [Fact]
     public void SwipingFadesTheMusicAndPreviewsTheCardsTrack()
     {
-        var game = new Game().Ready();
+        var game = new Game();
         game.Do("wait 1.5");
         var music = UIManager.instance.musicAudioSource;
         game.Do("swipe 1", "wait 0.1");

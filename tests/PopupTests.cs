@@ -8,7 +8,7 @@ public class PopupTests
     [Fact]
     public void AMessageBoxRunsOnlyTheActionsOfItsLastShow()
     {
-        var game = new Game().Ready();
+        var game = new Game();
         var box = GameUIManager.MesBox;
         string ran = "";
         box.Show("First", "one", "n", false, () => ran += "ok1", () => ran += "cancel1");
@@ -32,7 +32,7 @@ public class PopupTests
     [Fact]
     public void ALockedTrackAsksForTheUnlockAndAVideoOpensItForAnHour()
     {
-        var game = new Game().Ready();
+        var game = new Game();
         game.Do("swipe 1", "wait 2", "click card", "wait 0.5");
         Assert.Contains("\"FIRST STEPS\"", GameUIManager.MesBox.title.text);
         Assert.True(Shown("WatchAdsToUnlock") && Shown("MesClose") && !Shown("MesOk"));
@@ -52,7 +52,7 @@ public class PopupTests
     [Fact]
     public void ResettingDataWipesTheRecordOnlyWhenConfirmed()
     {
-        var game = new Game().Ready();
+        var game = new Game();
         var stages = GameUIManager.userData.stages;
         stages[1].unlock = 1;
         GameUIManager.curStage = stages[1];
@@ -77,7 +77,7 @@ public class PopupTests
     [Fact]
     public void TheSettingsPopupOpensOnTheAskedTab()
     {
-        var game = new Game().Ready();
+        var game = new Game();
         var tabs = Game.Find<UIToggleGroup>("SettingsPopup").toggles;
         game.Do("click About");
         Assert.True(Shown("SettingsPopup") && !tabs[0].isOn && tabs[1].isOn);

@@ -7,7 +7,7 @@ public class StartUpTests
     [Fact]
     public void StartUpReadsTheDatabaseAndDrawsTheCards()
     {
-        var game = new Game().Ready();
+        var game = new Game();
         var screen = game.Look();
         Assert.Contains("[CardTitle] First Steps", screen);
         Assert.Contains("[CardTitle] get more...", screen);
@@ -26,7 +26,7 @@ public class StartUpTests
     [Fact]
     public void SettingsAndRecordComeBackAfterARestartWithoutTheDatabase()
     {
-        var game = new Game().Ready();
+        var game = new Game();
         game.Do("click Settings", "slide Volume 0.4", "click Sound", "click Music", "click CameraFX");
         for (int i = 0; i < 11; i++)
             game.Do("click Version");
@@ -54,7 +54,7 @@ public class StartUpTests
     [Fact]
     public void ConfigRules()
     {
-        new Game().Ready();
+        new Game();
         var player = MapRegenaration.instance.player;
         Assert.Equal((0f, false), (GameUIManager.GetSavePointByProcess(39, out bool isNew), isNew));
         Assert.Equal((0.4f, true), (GameUIManager.GetSavePointByProcess(40, out isNew), isNew));
