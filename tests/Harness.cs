@@ -2,6 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -72,4 +77,55 @@ public class Game
     }
 
     public static int Cards => StageListView.instance.uiListView.content.childCount;
+}
+
+/// <summary>HTTP on 127.0.0.1: Files by the path's last part, else 404; as the proxy it answers the check URL.</summary>
+public sealed class Server : IDisposable
+{
+    readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+    public readonly Dictionary<string, byte[]> Files = new() { [""] = new byte[1] };
+    public readonly List<string> Asked = new List<string>();
+    public string Url => "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
+
+    public Server()
+    {
+        listener.Start();
+        Task.Run(() =>
+        {
+            try
+            {
+                while (true)
+                    using (var client = listener.AcceptTcpClient())
+                    {
+                        var stream = client.GetStream();
+                        var reader = new StreamReader(stream);
+                        var path = reader.ReadLine().Split(' ')[1];
+                        while (reader.ReadLine() is { Length: > 0 }) { }
+                        lock (Asked) Asked.Add(path.StartsWith("http") ? new Uri(path).AbsolutePath : path);
+                        bool found = Files.TryGetValue(path.Substring(path.LastIndexOf('/') + 1), out var body);
+                        body ??= new byte[0];
+                        stream.Write(Encoding.ASCII.GetBytes($"HTTP/1.1 {(found ? "200 OK" : "404 Not Found")}\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n"));
+                        stream.Write(body);
+                    }
+            }
+            catch (Exception) { }
+        });
+    }
+
+    public void Dispose() => listener.Stop();
+}
+
+/// <summary>Answers ConnectionHelper's check URL from this machine: a local server as the HTTP proxy.</summary>
+public sealed class LocalNet : IDisposable
+{
+    readonly Server server = new Server();
+    readonly IWebProxy old = HttpClient.DefaultProxy;
+
+    public LocalNet() => HttpClient.DefaultProxy = new WebProxy(server.Url);
+
+    public void Dispose()
+    {
+        HttpClient.DefaultProxy = old;
+        server.Dispose();
+    }
 }

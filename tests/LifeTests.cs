@@ -1,42 +1,7 @@
 using System;
-using System.Net;
-using System.Net.Http;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-
-/// <summary>Answers ConnectionHelper's check URL from this machine: a local listener as the HTTP proxy.</summary>
-sealed class LocalNet : IDisposable
-{
-    readonly HttpListener listener = new HttpListener();
-    readonly IWebProxy old = HttpClient.DefaultProxy;
-
-    public LocalNet()
-    {
-        var tcp = new TcpListener(IPAddress.Loopback, 0);
-        tcp.Start();
-        int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
-        tcp.Stop();
-        listener.Prefixes.Add($"http://*:{port}/");
-        listener.Start();
-        Task.Run(async () =>
-        {
-            while (listener.IsListening)
-            {
-                try { (await listener.GetContextAsync()).Response.Close(); } catch { }
-            }
-        });
-        HttpClient.DefaultProxy = new WebProxy($"http://127.0.0.1:{port}");
-    }
-
-    public void Dispose()
-    {
-        HttpClient.DefaultProxy = old;
-        listener.Close();
-    }
-}
 
 public class LifeTests
 {

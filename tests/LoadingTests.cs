@@ -1,48 +1,12 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
 public class LoadingTests
 {
-    /// <summary>Answers a GET with the bytes of its path, else 404, and keeps the paths asked.</summary>
-    sealed class Server : IDisposable
-    {
-        readonly HttpListener http = new HttpListener();
-        public readonly string Url;
-        public readonly List<string> Asked = new List<string>();
-
-        public Server(Dictionary<string, byte[]> files)
-        {
-            var tcp = new TcpListener(IPAddress.Loopback, 0);
-            tcp.Start();
-            Url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port + "/";
-            tcp.Stop();
-            http.Prefixes.Add(Url.Replace("127.0.0.1", "+"));
-            http.Start();
-            new Thread(() =>
-            {
-                while (true)
-                {
-                    HttpListenerContext c;
-                    try { c = http.GetContext(); } catch { return; }
-                    lock (Asked) Asked.Add(c.Request.Url.AbsolutePath);
-                    var body = files.GetValueOrDefault(c.Request.Url.AbsolutePath);
-                    c.Response.StatusCode = body == null ? 404 : 200;
-                    c.Response.OutputStream.Write(body ?? new byte[0]);
-                    c.Response.Close();
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        public void Dispose() => http.Close();
-    }
-
     static byte[] Asset(string path) => File.ReadAllBytes(Path.Combine(Resources.root, path));
 
     static string Database(string t1Audio, string t1Midi, string t2Audio = "") => $$"""
@@ -81,7 +45,7 @@ public class LoadingTests
     {
         var wav = Asset("Musics/track1.wav");
         var mid = Asset("Midi/track1.mid");
-        using var server = new Server(new Dictionary<string, byte[]> { ["/a.wav"] = wav, ["/a.mid"] = mid });
+        using var server = new Server { Files = { ["a.wav"] = wav, ["a.mid"] = mid } };
         var game = Game.WithDatabase(Database(server.Url + "a.wav", server.Url + "a.mid"));
         game.Do("click card", "wait 3");
         Assert.True(GameUIManager.instance.gameContent.activeSelf);
@@ -103,7 +67,7 @@ public class LoadingTests
     [Fact]
     public void DownloadErrorsRollBackWithTheirMessage()
     {
-        using var server = new Server(new Dictionary<string, byte[]> { ["/a.wav"] = Asset("Musics/track1.wav") });
+        using var server = new Server { Files = { ["a.wav"] = Asset("Musics/track1.wav") } };
         var game = Game.WithDatabase(Database(server.Url + "a.wav", server.Url + "missing.mid", "http://no-such-host.invalid/a.wav"));
         game.Do("click card", "wait 4");
         Assert.True(game.Saw("Toast Error: Unable to load game...\nError 404 Not Found!"));
@@ -151,7 +115,7 @@ public class LoadingTests
         var proxy = HttpClient.DefaultProxy;
         try
         {
-            using var server = new Server(new Dictionary<string, byte[]> { ["/"] = new byte[] { 1 } });
+            using var server = new Server();
             string db = File.ReadAllText(Scene.DatabasePath);
             var game = Game.WithDatabase(db);
             File.WriteAllText(Path.Combine(Application.persistentDataPath, "db.json"), db.Replace("Far Away", "Brand New"));

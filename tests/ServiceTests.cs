@@ -6,9 +6,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using CalneLor;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -16,42 +13,6 @@ using Xunit;
 
 public class ServiceTests
 {
-    // HTTP on 127.0.0.1: Files by the path's last part, else 404; as the proxy it answers the check URL.
-    sealed class Server : IDisposable
-    {
-        readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        public readonly Dictionary<string, byte[]> Files = new() { [""] = new byte[1] };
-        public int Requests;
-        public string Url => "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
-
-        public Server()
-        {
-            listener.Start();
-            Task.Run(() =>
-            {
-                try
-                {
-                    while (true)
-                        using (var client = listener.AcceptTcpClient())
-                        {
-                            var stream = client.GetStream();
-                            var reader = new StreamReader(stream);
-                            var path = reader.ReadLine().Split(' ')[1];
-                            while (reader.ReadLine() is { Length: > 0 }) { }
-                            Requests++;
-                            bool found = Files.TryGetValue(path.Substring(path.LastIndexOf('/') + 1), out var body);
-                            body ??= new byte[0];
-                            stream.Write(Encoding.ASCII.GetBytes($"HTTP/1.1 {(found ? "200 OK" : "404 Not Found")}\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n"));
-                            stream.Write(body);
-                        }
-                }
-                catch (Exception) { }
-            });
-        }
-
-        public void Dispose() => listener.Stop();
-    }
-
     static void Proxied(Game game, string proxy, Action action)
     {
         var old = HttpClient.DefaultProxy;
@@ -157,7 +118,7 @@ public class ServiceTests
         using (var server = new Server())
         {
             Assert.True(Check(game, server.Url));
-            Assert.Equal((ConnectionStage.IsConnected, 1), (ConnectionHelper.instance.stage, server.Requests));
+            Assert.Equal((ConnectionStage.IsConnected, 1), (ConnectionHelper.instance.stage, server.Asked.Count));
         }
     }
 
@@ -174,7 +135,7 @@ public class ServiceTests
             Application.internetReachability = NetworkReachability.NotReachable;
             try { Assert.False(Check(game, server.Url)); }
             finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
-            Assert.Equal(1, server.Requests);
+            Assert.Equal(1, server.Asked.Count);
         }
     }
 
@@ -194,7 +155,7 @@ public class ServiceTests
             Assert.Equal((0.5f, 1), (((AudioClip)song.value).length, song.code));
             Assert.Equal((1f, 0.2f, 0.75f), progress.Last());
             Assert.Equal(("4D546864", 1), Hex(Get(game, r => helper.DoGetContent<byte[]>(server.Url + "notes.mid", "notes.mid", r))));
-            Assert.Equal(2, server.Requests);
+            Assert.Equal(2, server.Asked.Count);
         }
         Assert.True(helper.IsCached("notes.mid"));
         Assert.Equal(("4D546864", 1), Hex(Get(game, r => helper.DoGetContent<byte[]>(Closed + "notes.mid", "notes.mid", r, 0.2f, 1))));

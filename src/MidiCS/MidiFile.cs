@@ -196,24 +196,25 @@ namespace MidiCS
         /// </summary>
         private static IMidiMessage ReadMeta(int deltaTime, byte metaType, byte[] bytes, int pos, int length)
         {
+            var text = Encoding.UTF8.GetString(bytes, pos, length);
             switch ((MetaEventType)metaType)
             {
                 case MetaEventType.SequenceNumber:
                     return new SequenceNumber(deltaTime, (ushort)ReadInt(bytes, pos, 2));
                 case MetaEventType.TextEvent:
-                    return new TextEvent(deltaTime, Encoding.UTF8.GetString(bytes, pos, length));
+                    return new TextEvent(deltaTime, text);
                 case MetaEventType.CopyrightNotice:
-                    return new CopyrightNotice(deltaTime, Encoding.UTF8.GetString(bytes, pos, length));
+                    return new CopyrightNotice(deltaTime, text);
                 case MetaEventType.TrackName:
-                    return new TrackName(deltaTime, Encoding.UTF8.GetString(bytes, pos, length));
+                    return new TrackName(deltaTime, text);
                 case MetaEventType.InstrumentName:
-                    return new InstrumentName(deltaTime, Encoding.UTF8.GetString(bytes, pos, length));
+                    return new InstrumentName(deltaTime, text);
                 case MetaEventType.Lyric:
-                    return new Lyric(deltaTime, Encoding.UTF8.GetString(bytes, pos, length));
+                    return new Lyric(deltaTime, text);
                 case MetaEventType.Marker:
-                    return new Marker(deltaTime, Encoding.UTF8.GetString(bytes, pos, length));
+                    return new Marker(deltaTime, text);
                 case MetaEventType.CuePoint:
-                    return new CuePoint(deltaTime, Encoding.UTF8.GetString(bytes, pos, length));
+                    return new CuePoint(deltaTime, text);
                 case MetaEventType.ChannelPrefix:
                     return new ChannelPrefix(deltaTime, bytes[pos]);
                 case MetaEventType.EndOfTrack:
