@@ -135,7 +135,7 @@ public class ServiceTests
             Application.internetReachability = NetworkReachability.NotReachable;
             try { Assert.False(Check(game, server.Url)); }
             finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
-            Assert.Equal(1, server.Asked.Count);
+            Assert.Single(server.Asked);
         }
     }
 

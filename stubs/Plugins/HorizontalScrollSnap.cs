@@ -11,8 +11,6 @@ namespace UnityEngine.UI.Extensions
         [Serializable]
         public class SelectionChangeStartEvent : UnityEvent { }
         [Serializable]
-        public class SelectionPageChangedEvent : UnityEvent<int> { }
-        [Serializable]
         public class SelectionChangeEndEvent : UnityEvent<int> { }
 
         const float SnapTime = 0.25f;
@@ -21,7 +19,6 @@ namespace UnityEngine.UI.Extensions
         public Transform content;
         public float pageWidth = 1080f;
         public SelectionChangeStartEvent OnSelectionChangeStartEvent = new SelectionChangeStartEvent();
-        public SelectionPageChangedEvent OnSelectionPageChangedEvent = new SelectionPageChangedEvent();
         public SelectionChangeEndEvent OnSelectionChangeEndEvent = new SelectionChangeEndEvent();
 
         List<GameObject> pages = new List<GameObject>();
@@ -73,9 +70,6 @@ namespace UnityEngine.UI.Extensions
             OnSelectionChangeStartEvent.Invoke();
         }
 
-        public void NextScreen() => GoToScreen(currentPage + 1);
-        public void PreviousScreen() => GoToScreen(currentPage - 1);
-
         public T GetCurrentView<T>() => pages.Count > 0 ? pages[currentPage].GetComponent<T>() : default(T);
 
         void Update()
@@ -89,7 +83,6 @@ namespace UnityEngine.UI.Extensions
             if (snapElapsed >= SnapTime)
             {
                 snapping = false;
-                OnSelectionPageChangedEvent.Invoke(currentPage);
                 OnSelectionChangeEndEvent.Invoke(currentPage);
             }
         }

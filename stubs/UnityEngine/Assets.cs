@@ -104,13 +104,6 @@ namespace UnityEngine
         }
 
         /// <summary>Fills data from offsetSamples on, wrapping to the start at the clip's end.</summary>
-        public bool GetData(float[] data, int offsetSamples)
-        {
-            for (int i = 0; i < data.Length && this.data.Length > 0; i++)
-                data[i] = this.data[(offsetSamples * channels + i) % this.data.Length];
-            return true;
-        }
-
         /// <summary>A clip of the WAV bytes; bytes that are not PCM WAV give an empty clip, as Unity does.</summary>
         internal static AudioClip FromWav(string name, byte[] bytes)
         {

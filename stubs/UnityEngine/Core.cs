@@ -46,8 +46,6 @@ namespace UnityEngine
             Engine.destroyQueue.Add((Time.time + t, obj));
         }
 
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-
         public static void DontDestroyOnLoad(Object target)
         {
         }
@@ -73,7 +71,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool active = true;
         public string tag = "Untagged";
-        public int layer;
         public Transform transform { get; private set; }
 
         public GameObject() : this("New Game Object") { }
@@ -229,26 +226,10 @@ namespace UnityEngine
                 co.done = true;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-                routine.done = true;
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var co in Engine.coroutines.Where(c => c.owner == this))
-                co.done = true;
-        }
-
         public void Invoke(string methodName, float time)
         {
             Engine.invokes.Add((Time.time + time, this, methodName));
         }
-
-        public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.target == this);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class Transform : Component
@@ -287,10 +268,6 @@ namespace UnityEngine
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-        public Transform root => parentTransform == null ? this : parentTransform.root;
-
-        public Transform Find(string n) => children.FirstOrDefault(c => c.name == n);
 
         public Vector3 position
         {
@@ -305,7 +282,6 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 
@@ -323,14 +299,11 @@ namespace UnityEngine
             return new Vector3(Div(p.x, localScale.x), Div(p.y, localScale.y), Div(p.z, localScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
         public void Translate(Vector3 translation, Space relativeTo = Space.Self)
         {
             position += relativeTo == Space.World ? translation : rotation * translation;
         }
 
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     }
 
     public enum Space { World, Self }
@@ -344,12 +317,9 @@ namespace UnityEngine
     {
         public static float timeScale = 1f;
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
-        public static int frameCount { get; internal set; }
         public static float unscaledDeltaTime => 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
         public static float deltaTime => unscaledDeltaTime * timeScale;
         public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime => deltaTime;
     }
 
     public class YieldInstruction
@@ -380,14 +350,6 @@ namespace UnityEngine
     {
         public virtual bool isDone { get; internal set; }
         public virtual float progress => isDone ? 1f : 0f;
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
     }
 
     public static class Debug
@@ -426,9 +388,7 @@ namespace UnityEngine
         /// <summary>Runs one frame.</summary>
         public static void Step()
         {
-            Time.frameCount++;
             Time.time += Time.deltaTime;
-            Time.unscaledTime += Time.unscaledDeltaTime;
 
             foreach (var b in behaviours.ToList())
                 if (!b.started && b.isActiveAndEnabled)
@@ -644,8 +604,6 @@ namespace UnityEngine
                     continue;
                 if (co.waitFor is AsyncOperation op && !op.isDone)
                     continue;
-                if (co.waitFor is CustomYieldInstruction cy && cy.keepWaiting)
-                    continue;
                 Advance(co);
             }
         }
@@ -674,7 +632,7 @@ namespace UnityEngine
                     continue;
                 }
                 var y = top.Current;
-                if (y is IEnumerator nested && !(y is CustomYieldInstruction))
+                if (y is IEnumerator nested)
                 {
                     co.stack.Push(nested);
                     continue;
@@ -706,7 +664,7 @@ namespace UnityEngine
 
         static void Copy(GameObject src, Transform parent, Dictionary<object, object> map, List<Component> comps)
         {
-            var go = new GameObject(true) { name = src.name, tag = src.tag, layer = src.layer, active = src.active };
+            var go = new GameObject(true) { name = src.name, tag = src.tag, active = src.active };
             Engine.objects.Add(go);
             map[src] = go;
             foreach (var c in src.components)

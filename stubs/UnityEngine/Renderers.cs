@@ -5,7 +5,6 @@ namespace UnityEngine
     public class RectTransform : Component
     {
         public Vector2 sizeDelta { get; set; }
-        public Vector2 anchoredPosition { get; set; }
 
         // The rect of sizeDelta, centred on the pivot.
         public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
@@ -14,8 +13,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; }
-        public Color backgroundColor { get; set; }
 
         // The first active, enabled camera tagged "MainCamera".
         public static Camera main
@@ -46,7 +43,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
-        public Material material { get; set; } = new Material();
     }
 
     public class SpriteRenderer : Renderer

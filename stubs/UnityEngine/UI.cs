@@ -16,7 +16,6 @@ namespace UnityEngine.Events
         List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
 
         public void Invoke()
@@ -32,7 +31,6 @@ namespace UnityEngine.Events
         List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
 
         public void Invoke(T0 arg0)
@@ -53,7 +51,6 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text { get; set; } = "";
-        public int fontSize { get; set; } = 14;
     }
 
     public class Image : Graphic
