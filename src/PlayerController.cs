@@ -555,9 +555,7 @@ public class PlayerController : MonoBehaviour
     }
 
     public bool CheckCanPlay() {
-        // A successful check also counts a play.
         if (GameUIManager.userData.currentLife > 0) {
-            GameUIManager.curStage.totalPlay ++;
             return true;
         }
 

@@ -85,15 +85,19 @@ public class LoadingTests
     public void TheRatePromptComesEveryFifthPlayUntilRated()
     {
         var game = new Game();
-        var stage = GameUIManager.userData.stages[0];
-        stage.totalPlay = 4;
+        for (int play = 0; play < 4; play++)
+        {
+            game.Do("click card", "wait 6", "touch", "wait 5");
+            Assert.Contains("[GameOverNote] Do it again!", game.Look());
+            game.Do("click Back", "wait 1");
+        }
+        Assert.Equal(4, GameUIManager.userData.stages[0].totalPlay);
         game.Do("click card", "wait 1");
         Assert.Contains("[MesTitle] LOVE IT...!?", game.Look());
         Assert.Equal(0, Card.imageLoad.fillAmount);
         game.Do("click MesOk", "wait 1");
         Assert.True(GameUIManager.userData.isRated);
         Assert.True(game.Saw("[Application.OpenURL] http://play.google.com/store/apps/details?id=com.example.rhythm"));
-        stage.totalPlay = 9;
         game.Do("click card", "wait 0.2");
         Assert.True(Card.imageLoad.fillAmount > 0);
     }
