@@ -467,19 +467,19 @@ public class UIManager : MonoBehaviour
                 musicAudioSource.volume = 0f;
                 musicAudioSource.Play();
 
-                // Fade in at twice the fade-out step. With 0.05 the volume rises 0.1 every 0.05 s,
-                // so it reaches 1 in about 0.5 s.
-                while (musicAudioSource.volume < 1f && musicAudioSource.isPlaying)
+                // Fade in at twice the fade-out step up to the music volume. With 0.05 the volume
+                // rises 0.1 every 0.05 s, so it reaches a volume of 1 in about 0.5 s.
+                while (musicAudioSource.volume < musicVolume.value && musicAudioSource.isPlaying)
                 {
                     musicAudioSource.volume += (fadeOut * 2);
                     yield return new WaitForSeconds(fadeOut);
                 }
-                musicAudioSource.volume = 1f;
+                musicAudioSource.volume = musicVolume.value;
             }
             else
             {
                 musicAudioSource.Stop();
-                musicAudioSource.volume = 1f;
+                musicAudioSource.volume = musicVolume.value;
             }
 
             if (showLoading)

@@ -26,6 +26,9 @@ public class MenuTests
         Assert.True(game.Saw("Volume is not on screen"));
         game.Do("click Music", "slide Volume 0.3");
         Assert.Equal((false, 0.3f), (ui.musicAudioSource.mute, ui.musicAudioSource.volume));
+        game.Do("click SettingsClose", "swipe 1", "wait 3");
+        Assert.Equal(("track2", 0.3f), (ui.musicAudioSource.clip.name, ui.musicAudioSource.volume));
+        game.Do("click Settings");
 
         Assert.False(ui.bloomOptimized.enabled || ui.bloomAndFlares.enabled);
         game.Do("click CameraFX");
