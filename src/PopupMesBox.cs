@@ -169,13 +169,13 @@ public class PopupMesBox : MonoBehaviour
             });
         });
 
-        // Cancel keeps whatever visibility the previous mode gave it; only its listener is
-        // replaced.
+        cancelButton.gameObject.SetActive(true);
         cancelButton.onClick.RemoveAllListeners();
         cancelButton.onClick.AddListener(delegate
         {
             anim.Hide();
         });
+        closeButton.gameObject.SetActive(false);
 
         watchAdsToUnlockButton.gameObject.SetActive(false);
         watchAdsToGetLifesButton.gameObject.SetActive(false);

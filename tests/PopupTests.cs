@@ -53,11 +53,14 @@ public class PopupTests
     public void ResettingDataWipesTheRecordOnlyWhenConfirmed()
     {
         var game = new Game();
+        game.Do("swipe 1", "wait 2", "click card", "wait 0.5", "click MesClose", "wait 0.5");
         var stages = GameUIManager.userData.stages;
         stages[1].unlock = 1;
         GameUIManager.curStage = stages[1];
         GameUIManager.SaveUserData(5, 3, 90);
-        game.Do("click Settings", "click ResetData", "click MesCancel", "wait 0.5");
+        game.Do("click Settings", "click ResetData");
+        Assert.True(Shown("MesCancel") && !Shown("MesClose"));
+        game.Do("click MesCancel", "wait 0.5");
         Assert.Equal(3, GameUIManager.userData.stages[1].rank);
         game.Do("click ResetData");
         Assert.Contains("RESET DATA", GameUIManager.MesBox.title.text);
