@@ -62,6 +62,7 @@ public class AssetBundlesHelper : MonoBehaviour
         {
             UILogView.LogError("DoGetAsset: Error assetName NULL");
             result(null, 6);
+            yield break;
         }
 
         using (WWW www = WWW.LoadFromCacheOrDownload(bundleURL, version))
@@ -257,6 +258,7 @@ public class AssetBundlesHelper : MonoBehaviour
                 {
                     UILogView.LogError("DoGetContent: Error assetBundle NULL");
                     result(null, 8);
+                    yield break;
                 }
             }
         }
@@ -300,6 +302,7 @@ public class AssetBundlesHelper : MonoBehaviour
             {
                 UILogView.LogError("LoadLocalContent: Error " + fileName + " " + localWWW.error);
                 result(null, 6);
+                yield break;
             }
 
             if (OnAssetDownloadProgress != null)
@@ -404,9 +407,7 @@ public class AssetBundlesHelper : MonoBehaviour
                 {
                     UILogView.LogError("DoGetAsset: Error time out");
                     result(null, 4);
-                    // This is break, not yield break: after a time out the checks below still run,
-                    // so the callback can be called more than once.
-                    break;
+                    yield break;
                 }
 
                 yield return null;
@@ -421,6 +422,7 @@ public class AssetBundlesHelper : MonoBehaviour
                     result(null, 2);
                 else
                     result(null, 3);
+                yield break;
             }
             
             if (www.isDone && www.assetBundle != null)

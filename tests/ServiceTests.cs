@@ -213,6 +213,10 @@ public class ServiceTests
             Assert.Equal((null, 6), Get(game, r => helper.DoGetContent<AudioClip>(server.Url + "noise.wav", "noise.wav", r)));
             Assert.False(helper.IsCached("noise.wav"));
             Assert.Equal((null, 3), Get(game, r => helper.DoGetAsset<AudioClip>(server.Url + "gone.zip", 1, "beep", r)));
+            var answers = new List<int>();
+            helper.GetAssetBundle(server.Url + "gone.zip", 1, (b, c) => answers.Add(c));
+            game.Do("wait 0.1");
+            Assert.Equal(new[] { 3 }, answers);
             Assert.False(helper.IsCached(server.Url + "gone.zip", 1));
             Assert.Equal((null, 5), Get(game, r => helper.DoGetAsset<AudioClip>(server.Url + "pack.zip", 1, "boop", r)));
         }
