@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Prints every message; in debug mode the last one is also put in logText. Works before any view
-/// exists.
+/// Prints every message; in debug mode the last one is also put in logText, which is left empty
+/// outside debug mode. Works before any view exists.
 /// </summary>
 public class UILogView : MonoBehaviour
 {
@@ -15,6 +15,14 @@ public class UILogView : MonoBehaviour
     void Awake()
     {
         instance = this;
+    }
+
+    void Update()
+    {
+        if (!UIManager.isDebugMode)
+        {
+            logText.text = string.Empty;
+        }
     }
 
     public static void Log(object message, bool show = true)

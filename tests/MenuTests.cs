@@ -69,6 +69,7 @@ public class MenuTests
 
         game.Do("click Debug");
         Assert.False(UIManager.isDebugMode || ui.debugGroup.activeInHierarchy || ui.autoPlayToggle.isOn || ui.debugToggle.gameObject.activeSelf);
+        Assert.DoesNotContain("[Log]", game.Look());
     }
 
     [Fact]
