@@ -283,7 +283,7 @@ public class PlayerController : MonoBehaviour
         // Waits about three frames of playback so the audio clock is really running before
         // movement starts.
         float timePerFrame = Time.deltaTime * 3.25f;
-        UIManager.instance.musicAudioSource.volume = 1.0f;
+        UIManager.instance.musicAudioSource.volume = UIManager.instance.musicVolume.value;
         // Audio is seeked to elapsedTime so a checkpoint restart resumes the song at the same
         // spot.
         UIManager.instance.musicAudioSource.time = elapsedTime;

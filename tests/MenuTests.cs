@@ -35,6 +35,9 @@ public class MenuTests
         Assert.True(ui.bloomOptimized.enabled && ui.bloomAndFlares.enabled);
         game.Do("click CameraFX");
         Assert.False(ui.bloomOptimized.enabled || ui.bloomAndFlares.enabled);
+
+        game.Do("click SettingsClose", "swipe -1", "wait 3", "click card", "wait 6", "touch", "wait 1");
+        Assert.Equal(("track1", true, 0.3f), (ui.musicAudioSource.clip.name, ui.musicAudioSource.isPlaying, ui.musicAudioSource.volume));
     }
 
     [Fact]
