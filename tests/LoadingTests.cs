@@ -47,7 +47,7 @@ public class LoadingTests
         var mid = Asset("Midi/track1.mid");
         using var server = new Server { Files = { ["a.wav"] = wav, ["a.mid"] = mid } };
         var game = Game.WithDatabase(Database(server.Url + "a.wav", server.Url + "a.mid"));
-        game.Do("click card", "wait 3");
+        game.Do("wait 5", "click card", "wait 3");
         Assert.True(GameUIManager.instance.gameContent.activeSelf);
         Assert.Equal(new[] { "/a.wav", "/a.mid" }, server.Asked);
         Assert.Equal(wav, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "dl.wav")));
@@ -57,7 +57,7 @@ public class LoadingTests
 
         string dir = Application.persistentDataPath;
         game = Game.WithDatabase(Database(server.Url + "a.wav", server.Url + "a.mid"), _ => Application.persistentDataPath = dir);
-        game.Do("click card", "wait 3");
+        game.Do("wait 5", "click card", "wait 3");
         Assert.True(GameUIManager.instance.gameContent.activeSelf);
         Assert.Equal(2, server.Asked.Count);
         Assert.True(game.Saw("DoGetContent Local: " + server.Url + "a.mid dl.mid"));
@@ -90,6 +90,7 @@ public class LoadingTests
             game.Do("click card", "wait 6", "touch", "wait 5");
             Assert.Contains("[GameOverNote] Do it again!", game.Look());
             game.Do("click Back", "wait 1");
+            Assert.Equal(("track1", true), (UIManager.instance.musicAudioSource.clip.name, UIManager.instance.musicAudioSource.isPlaying));
         }
         Assert.Equal(4, GameUIManager.userData.stages[0].totalPlay);
         game.Do("click card", "wait 1");

@@ -82,7 +82,7 @@ public class MenuTests
         game.Do("wait 1.5");
         var music = UIManager.instance.musicAudioSource;
         game.Do("swipe 1", "wait 0.1");
-        Assert.True(music.volume < 1 && music.clip.name == "menu");
+        Assert.True(music.volume < 1 && music.clip.name == "track1");
         game.Do("wait 3");
         Assert.Equal(("track2", "t2", true), (music.clip.name, GameUIManager.curTrack.id, music.isPlaying));
         Assert.Equal(1, game.Log.Count(l => l == "[audio] play track2"));

@@ -20,7 +20,8 @@ public class StartUpTests
         Assert.Equal(4, ((UserData)StorageHelper.LoadData<UserData>("userData")).stages.Count);
         game.Do("wait 1");
         var music = UIManager.instance.musicAudioSource;
-        Assert.True(music.isPlaying && music.loop && music.volume == 1 && music.clip.name == "menu");
+        Assert.Equal(new[] { "[audio] play menu", "[audio] play track1" }, game.Log.Where(l => l.StartsWith("[audio]")));
+        Assert.True(music.isPlaying && !music.loop && music.volume == 1 && GameUIManager.curTrack.id == "t1");
     }
 
     [Fact]

@@ -74,6 +74,7 @@ public class VisualTests
             var path = Path.Combine(Application.persistentDataPath, hz + ".wav");
             File.WriteAllBytes(path, Wav(8000, i => 20000 * Math.Sin(2 * Math.PI * hz * i / 8000)));
             vis.aSource.clip = new WWW("file:///" + path).GetAudioClip(false, false);
+            vis.aSource.time = 0;
             vis.aSource.Play();
             float peak = 0;
             for (int i = 0; i < 30; i++)

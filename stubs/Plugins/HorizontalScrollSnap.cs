@@ -61,8 +61,6 @@ namespace UnityEngine.UI.Extensions
         public void GoToScreen(int page)
         {
             page = Mathf.Clamp(page, 0, Mathf.Max(pages.Count - 1, 0));
-            if (page == currentPage)
-                return;
             currentPage = page;
             snapping = true;
             snapElapsed = 0;
