@@ -19,9 +19,6 @@ public class Game
 
     public Game(Action<string> beforeBuild = null)
     {
-        // The last game ends as OnDestroy would end it: its GameUIManager no longer fills the bars.
-        if (GameUIManager.instance is not null)
-            AssetBundlesHelper.OnAssetDownloadProgress -= GameUIManager.instance.OnAssetDownloadProgress;
         Engine.Reset();
         GameUIManager.newTrackUnlock = 0;
         Application.persistentDataPath = Directory.CreateTempSubdirectory("game").FullName;

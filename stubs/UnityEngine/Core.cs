@@ -433,14 +433,18 @@ namespace UnityEngine
                 Step();
         }
 
-        /// <summary>Destroys every object and forgets all engine state, for a fresh scene.</summary>
+        /// <summary>Destroys every object (each awoken component gets its OnDestroy) and forgets all engine state, for a fresh scene.</summary>
         public static void Reset()
         {
             foreach (var go in objects.ToList())
             {
                 go.destroyed = true;
                 foreach (var c in go.components)
+                {
+                    if (c.awoken)
+                        Send(c, "OnDestroy");
                     c.destroyed = true;
+                }
             }
             objects.Clear();
             behaviours.Clear();
