@@ -40,7 +40,7 @@ public class HelperTests
     {
         var game = new Game();
         var ui = UIManager.instance;
-        game.Do("click Settings", "wait 1");
+        game.Do("click Settings", "wait 2");
         GameUIManager.Toast.ShowNotice("stay");
         ui.StartCoroutine(ui.DoResetAllUIAnimation());
         game.Do("wait 0.5");

@@ -18,7 +18,7 @@ public class StartUpTests
         Assert.Equal(new[] { false, true, true, true }, cards.Select(c => c.isLocked.gameObject.activeSelf));
         Assert.Equal(60, GameUIManager.userData.gameConfig.lifeBySeconds);
         Assert.Equal(4, ((UserData)StorageHelper.LoadData<UserData>("userData")).stages.Count);
-        game.Do("wait 1");
+        game.Do("wait 2");
         var music = UIManager.instance.musicAudioSource;
         Assert.Equal(new[] { "[audio] play menu", "[audio] play track1" }, game.Log.Where(l => l.StartsWith("[audio]")));
         Assert.True(music.isPlaying && !music.loop && music.volume == 1 && GameUIManager.curTrack.id == "t1");
