@@ -19,6 +19,7 @@ public class Game
 
     public Game(Action<string> beforeBuild = null)
     {
+        System.Threading.ThreadPool.SetMinThreads(8, 8);
         Engine.Reset();
         GameUIManager.newTrackUnlock = 0;
         Application.persistentDataPath = Directory.CreateTempSubdirectory("game").FullName;
