@@ -197,7 +197,7 @@ public class AssetBundlesHelper : MonoBehaviour
                     }
 
                     if (OnAssetDownloadProgress != null)
-                        OnAssetDownloadProgress(www.progress * 0.75f, startProcess, endDownloadProcess);
+                        OnAssetDownloadProgress(www.progress, startProcess, endDownloadProcess);
 
                     //time out
                     if (elapsedTime >= timeOut)
@@ -285,12 +285,13 @@ public class AssetBundlesHelper : MonoBehaviour
                 }
 
                 if (OnAssetDownloadProgress != null)
-                    OnAssetDownloadProgress(fileIsExisted ? localWWW.progress : localWWW.progress * 0.25f, endDownloadProcess, endProcess);
+                    OnAssetDownloadProgress(localWWW.progress, endDownloadProcess, endProcess);
 
                 //time out
                 if (elapsedTime >= timeOut)
                 {
                     UILogView.LogError("LoadLocalContent: Error time out");
+                    localWWW.Dispose();
                     result(null, 4);
                     yield break;
                 }
@@ -301,6 +302,7 @@ public class AssetBundlesHelper : MonoBehaviour
             if (!string.IsNullOrEmpty(localWWW.error))
             {
                 UILogView.LogError("LoadLocalContent: Error " + fileName + " " + localWWW.error);
+                localWWW.Dispose();
                 result(null, 6);
                 yield break;
             }
@@ -313,6 +315,7 @@ public class AssetBundlesHelper : MonoBehaviour
             if (typeof(T) == typeof(AudioClip))
             {
                 AudioClip clip = localWWW.GetAudioClip(false, false);
+                localWWW.Dispose();
                 if (clip.length > 0)
                 {
                     UILogView.Log("LoadLocalContent: Done " + fileName + " ");
@@ -328,6 +331,7 @@ public class AssetBundlesHelper : MonoBehaviour
             else if (typeof(T) == typeof(byte[]))
             {
                 byte[] byteArray = localWWW.bytes;
+                localWWW.Dispose();
                 if (byteArray.Length > 0)
                 {
                     UILogView.Log("LoadLocalContent: Done " + fileName + " ");

@@ -62,6 +62,7 @@ public class ConnectionHelper : MonoBehaviour
 
 				result (false);
 
+				www.Dispose ();
 				yield break;
 			}
 
@@ -81,5 +82,6 @@ public class ConnectionHelper : MonoBehaviour
 
 			result (true);
 		}
+		www.Dispose ();
 	}
 }

@@ -110,6 +110,7 @@ public class LifeCountdownHelper : MonoBehaviour
 			{
 				yield return new WaitForSeconds(1f);
 				UpdateLifeText();
+				continue;
 			}
 
 			// Ticks once a second. Infinite time is used first, and the refill timer is paused

@@ -1,6 +1,9 @@
 using UnityEngine;
 using System.IO;
 using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 public class StorageHelper
@@ -44,6 +47,7 @@ public class StorageHelper
 			if (File.Exists (dataPath)) {
 
 				BinaryFormatter bf = new BinaryFormatter ();
+				bf.Binder = new FieldTypesBinder (typeof(T));
 				using (FileStream file = File.Open(dataPath, FileMode.Open)) {// try to open existing
 					data = (T)bf.Deserialize (file);
 					file.Close ();
@@ -65,5 +69,38 @@ public class StorageHelper
 			GC.WaitForPendingFinalizers ();
 			GC.Collect ();
 		}
+	}
+}
+
+/// <summary>
+/// Binds only the types that the saved type's fields can hold, so a save file can't make the
+/// formatter build any other object.
+/// </summary>
+class FieldTypesBinder : SerializationBinder
+{
+	HashSet<Type> types = new HashSet<Type> ();
+
+	public FieldTypesBinder (Type type)
+	{
+		Add (type);
+	}
+
+	void Add (Type type)
+	{
+		if (!types.Add (type))
+			return;
+		if (type.HasElementType)
+			Add (type.GetElementType ());
+		for (Type t = type; t != null; t = t.BaseType)
+			foreach (FieldInfo field in t.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				Add (field.FieldType);
+	}
+
+	public override Type BindToType (string assemblyName, string typeName)
+	{
+		Type type = Type.GetType (typeName + ", " + assemblyName);
+		if (type == null || !types.Contains (type))
+			throw new SerializationException ("Type not allowed: " + typeName);
+		return type;
 	}
 }

@@ -42,6 +42,10 @@ public class LifeTests
     {
         var game = new Game();
         game.Do("click card", "wait 6");
+        var data = User;
+        GameUIManager.userData = null;
+        game.Do("wait 1.5");
+        GameUIManager.userData = data;
         User.gameConfig.lifeBySeconds = 2;
         game.Do("touch", "wait 0.3");
         Assert.StartsWith("14/15\n<size=16>00:0", Lives);

@@ -109,6 +109,19 @@ public class ServiceTests
         Assert.Null(StorageHelper.LoadData<UserData>("none"));
         File.WriteAllText(Application.persistentDataPath + "/bad.gd", "not a record");
         Assert.Null(StorageHelper.LoadData<UserData>("bad"));
+        StorageHelper.SaveData<Intruder>("userData", new Intruder());
+        Assert.Null(StorageHelper.LoadData<UserData>("userData"));
+        Assert.False(Intruder.built);
+    }
+
+    /// <summary>A type that no field of UserData holds; it notes being built from a file.</summary>
+    [Serializable]
+    class Intruder
+    {
+        public static bool built;
+
+        [System.Runtime.Serialization.OnDeserialized]
+        void Built(System.Runtime.Serialization.StreamingContext context) => built = true;
     }
 
     [Fact]
