@@ -31,7 +31,8 @@ public class BGColorHelper : MonoBehaviour
 		var c = lightColors[0];
 		// This alpha, about 25/255, is reapplied to every light colour so the light stays faint.
 		c.a = 0.09803922f;
-		targetLight.LightMaterial.color = c;
+		if(targetLight != null)
+			targetLight.LightMaterial.color = c;
 		GoToNextColor();
 	}
 	

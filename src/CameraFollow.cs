@@ -22,6 +22,7 @@ public class CameraFollow : MonoBehaviour
 		instance = this;
 		rotate = 0;
 		orthographicSize = Camera.main.orthographicSize;
+		currCameraSize = orthographicSize;
 		
 		velocity = Vector3.zero;
 		rotateVel = 0f;
@@ -59,8 +60,8 @@ public class CameraFollow : MonoBehaviour
 		
 		if(currCameraSize != orthographicSize)
 		{
-			// Zoom uses smoothRotate too, so SetRotate's smooth value also sets the zoom speed.
-			currCameraSize = Mathf.SmoothDamp(currCameraSize, orthographicSize, ref zoomVel, 60 / smoothRotate * Time.deltaTime);
+			// Zoom speed follows SetZoom's smooth value, as rotation follows SetRotate's.
+			currCameraSize = Mathf.SmoothDamp(currCameraSize, orthographicSize, ref zoomVel, 60 / smoothZoom * Time.deltaTime);
 			Camera.main.orthographicSize = currCameraSize;
 		}
 	}

@@ -202,11 +202,11 @@ public static class TransformExtensions
 		var result = 0f;
 		if(space == Space.Self)
 		{
-			result = tf.rotation.eulerAngles.z;
+			result = tf.localRotation.eulerAngles.z;
 		}
 		else 
 		{
-		    result = tf.localRotation.eulerAngles.z;
+		    result = tf.rotation.eulerAngles.z;
 		}
 		
 		// Maps Unity's 0 to 360 degrees into -180 to 180. For example, 270 becomes -90.

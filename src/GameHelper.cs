@@ -48,7 +48,11 @@ public class GameHelper : MonoBehaviour
             buildVersion = Application.version;
         }
 
+#if UNITY_IOS
+        urlRate = string.Format(iOSRatingURI, iOSAppId);
+#else
         urlRate = string.Format(androidRatingURI, androidAppId);
+#endif
 
         clientVersionText.text = "version: " + Application.version + " (build: " + buildVersion + ")";
     }
@@ -119,7 +123,7 @@ public class GameHelper : MonoBehaviour
         var elapsedTime = 0f;
         while (!File.Exists(screenShotPath) && elapsedTime < 3)
         {
-            elapsedTime += Time.deltaTime;
+            elapsedTime += 1;
 
             yield return new WaitForSeconds(1);
         }
@@ -166,6 +170,10 @@ public class GameHelper : MonoBehaviour
             {
                 chooser = intentClass.CallStatic<AndroidJavaObject>("createChooser", intentObject, subject + " - " + shareText);
                 currentActivity.Call("startActivity", chooser);
+            }
+            else
+            {
+                currentActivity.Call("startActivity", intentObject);
             }
         }
         catch (Exception ex)

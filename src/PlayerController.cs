@@ -172,7 +172,7 @@ public class PlayerController : MonoBehaviour
         if (!isAutoPlay) 
             PlayerActionInTouch();
         else if (isStart == false) {
-            StartCoroutine(StartGameAfterMusic());
+            PlayerActionInTouch();
             return;
         }
     }

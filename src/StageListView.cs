@@ -76,7 +76,7 @@ public class StageListView : MonoBehaviour
         else
         {
             uiListView.UpdateLayout();
-            uiListView.GoToScreen(GameUIManager.userData.lastPlayStage);
+            uiListView.GoToScreen(GameUIManager.userData != null ? GameUIManager.userData.lastPlayStage : 0);
         }
         
         isChanging = false;

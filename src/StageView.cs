@@ -321,6 +321,7 @@ public class StageView : MonoBehaviour
 	{
 		while(GameUIManager.curStageView.imageLoad.fillAmount < maxFillAmount * 0.9f)
 		{
+			yield return null;
 			GameUIManager.curStageView.imageLoad.fillAmount += 0.01f;
 			GameUIManager.instance.OnAssetDownloadProgress(GameUIManager.curStageView.imageLoad.fillAmount, GameUIManager.curStageView.imageLoad.fillAmount, maxFillAmount * 0.9f);
 		}

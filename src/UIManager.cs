@@ -338,7 +338,7 @@ public class UIManager : MonoBehaviour
     }
     public IEnumerator DoPlayMusic(string fileName = "", float atTime = 0f, bool autoPlay = true, float fadeOut = 0.05f, bool loop = false, bool showLoading = true, System.Action<bool> isLoaded = null)
     {
-        StopCoroutine(DoCheckMusicState());
+        StopCoroutine("DoCheckMusicState");
 
         // Fade out in steps of fadeOut every fadeOut seconds. From volume 1 with 0.05, that is 20
         // steps, about 1 second.
@@ -487,7 +487,7 @@ public class UIManager : MonoBehaviour
                 GameUIManager.Toast.Hide();
             }
 
-            StartCoroutine(DoCheckMusicState());
+            StartCoroutine("DoCheckMusicState");
 
             // Cache cap. When the count exceeds maxMusics (3 by default), one entry that is
             // neither the default nor the clip just played is dropped. It is whichever one the
@@ -590,7 +590,7 @@ public class UIManager : MonoBehaviour
             // are tried again on the next call.
             if (bytes != null && bytes.Length > 0)
             {
-                instance.allMidis.Add(fileName, bytes);
+                instance.allMidis[fileName] = bytes;
 
                 if (isLoaded != null)
                 {

@@ -75,8 +75,9 @@ public class RunTests
         game.Do("click Debug", "click SettingsClose", "wait 1", "click card", "wait 6", "touch", "wait 22");
         Assert.True(game.Saw("Auto play is turn ON"));
         Assert.True(game.Saw("Completed!!!"));
-        game.Do("wait 2.6");
+        game.Do("touch", "wait 2.6");
         Assert.Contains("[GameOverNote] 100% perfect", game.Look());
+        Assert.Equal((false, 14, 1), (Player.isStart, GameUIManager.userData.currentLife, GameUIManager.curStage.totalPlay));
     }
 
     [Fact]

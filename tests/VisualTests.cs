@@ -22,12 +22,18 @@ public class VisualTests
         game.Do("click card", "wait 6", "touch", "wait 0.5");
         var trail = MapRegenaration.instance.player.currTrails.Last();
         Assert.Equal(Show(bg.bgColors[1], bg.bgColors[1], Faint(bg.lightColors[1])), Show(trail.sprite.color, trail.trail.startColor, trail.trail.endColor));
+
+        var bare = new GameObject("Bare", typeof(SpriteRenderer)).AddComponent<BGColorHelper>();
+        (bare.bgColors, bare.lightColors, bare.animateTime) = (new[] { new Color(1, 0, 0, 1), new Color(0, 0, 1, 1) }, bg.lightColors, 0.5f);
+        game.Do("wait 1.2");
+        Assert.Equal(new Color(0, 0, 1, 1), bare.GetComponent<SpriteRenderer>().color);
     }
 
     [Fact]
     public void CameraFollowsTheBallZoomsAndTilts()
     {
         var game = new Game();
+        Assert.Equal(5, Camera.main.orthographicSize);
         var camera = CameraFollow.instance;
         var ball = MapRegenaration.instance.player.transform;
         var offset = camera.transform.position - ball.position;
@@ -50,6 +56,12 @@ public class VisualTests
         camera.SetRotate(0);
         game.Do("wait 2");
         Assert.Equal(0, camera.transform.GetRotation2D(), 0);
+
+        var child = new GameObject("Child").transform;
+        child.SetParent(new GameObject("Tilted").transform);
+        child.parent.SetRotation2D(90);
+        child.SetRotation2D(30, Space.Self);
+        Assert.Equal((120, 30), ((int)Math.Round(child.GetRotation2D()), (int)Math.Round(child.GetRotation2D(Space.Self))));
     }
 
     internal static byte[] Wav(int n, Func<int, double> sample)
