@@ -261,7 +261,7 @@ public class UIManager : MonoBehaviour
     {
         GameObject tempGO = new GameObject("TempAudio - " + clip.name);
         tempGO.transform.position = pos;
-        AudioSource aSource = tempGO.AddComponent<AudioSource>() as AudioSource;
+        AudioSource aSource = tempGO.AddComponent<AudioSource>();
         aSource.clip = clip;
         aSource.Play();
         // The temporary object is destroyed after the clip's length, so the returned AudioSource
@@ -785,19 +785,19 @@ public class UIManager : MonoBehaviour
             Screen.orientation == ScreenOrientation.LandscapeLeft ||
             Screen.orientation == ScreenOrientation.LandscapeRight)
         {
-            if (currentOrientation != global::UIManager.Orientation.Landscape)
-                ChangeOrientation(global::UIManager.Orientation.Landscape);
+            if (currentOrientation != Orientation.Landscape)
+                ChangeOrientation(Orientation.Landscape);
         }
         else if (Screen.orientation == ScreenOrientation.Portrait ||
             Screen.orientation == ScreenOrientation.PortraitUpsideDown)
         {
-            if (currentOrientation != global::UIManager.Orientation.Portrait)
-                ChangeOrientation(global::UIManager.Orientation.Portrait);
+            if (currentOrientation != Orientation.Portrait)
+                ChangeOrientation(Orientation.Portrait);
         }
         else
         {
             // Any other reported orientation is treated as landscape.
-            ChangeOrientation(global::UIManager.Orientation.Landscape);
+            ChangeOrientation(Orientation.Landscape);
         }
     }
     public static void ChangeOrientation(Orientation newOrientation)

@@ -18,7 +18,7 @@ namespace CalneLor
 		/// </summary>
 		public static BannerView CreateOn (MonoBehaviour scene, AdItem adItem, BannerPosition position)
 		{
-			BannerView bannerView = scene.gameObject.AddComponent<BannerView>() as BannerView;
+			BannerView bannerView = scene.gameObject.AddComponent<BannerView>();
 			bannerView.adItem = adItem;
 			bannerView.position = position;
 			return bannerView;
