@@ -29,20 +29,18 @@ public class AnalyticsHelper : MonoBehaviour
 
     public void ShowAd(string e)
     {
-        var n = "ShowAd";
         Dictionary<string, object> analyticsParam = new Dictionary<string, object>();
         analyticsParam.Add("stage", GameUIManager.curTrack != null ? GameUIManager.curTrack.name : "unkown");
         analyticsParam.Add("event", e);
-        Analytics.CustomEvent(n, analyticsParam);
+        Analytics.CustomEvent("ShowAd", analyticsParam);
     }
 
     public void ButtonClick(string name)
     {
         // The caller's button name becomes the event name itself, so each distinct name is a
         // separate event in the dashboard.
-        var n = name;
         Dictionary<string, object> analyticsParam = new Dictionary<string, object>();
         analyticsParam.Add("event","Click");
-        Analytics.CustomEvent(n, analyticsParam);
+        Analytics.CustomEvent(name, analyticsParam);
     }
 }

@@ -58,11 +58,8 @@ public class LifeCountdownHelper : MonoBehaviour
 		// Infinite life also fills lives to 15 and stops the refill timer.
 		GameUIManager.userData.currentLife = 15;
 		GameUIManager.userData.currentLifeCountDown = 0;
-		long inFinityLifeTimeCountDown = 0;
-
-		inFinityLifeTimeCountDown = (long)TimeSpan.FromHours(GameUIManager.GetHoursInfinityLife()).TotalSeconds;
 		// Adds to any time left, so repeated grants stack.
-		GameUIManager.userData.infinityLifeCountDown += inFinityLifeTimeCountDown;
+		GameUIManager.userData.infinityLifeCountDown += (long)TimeSpan.FromHours(GameUIManager.GetHoursInfinityLife()).TotalSeconds;
 	}
 
 	public static void AddLife(int life)

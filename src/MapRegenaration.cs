@@ -173,7 +173,6 @@ public class MapRegenaration : MonoBehaviour
         currPosGen = Vector3.zero;
         // Seeds the first gap as going straight up from time 0.
         lastCode = new PlayerState {atTime = 0f, mapType = MapType.UP};
-        var maxLevel = Mathf.Min(mapCodes.Count, 3);
         yield return RegenateMapAtLevel(0, currPosGen, speed);
     }
 
@@ -250,8 +249,7 @@ public class MapRegenaration : MonoBehaviour
             {
                 // The bar runs from 0.9 to 1. With 200 codes, i = 19 gives 0.9 + 19 × 0.1 / 200 ≈
                 // 0.9095.
-                var amout = (i) * (1 - startFillAmount) / count;
-                GameUIManager.curStageView.imageLoad.fillAmount = startFillAmount + amout;
+                GameUIManager.curStageView.imageLoad.fillAmount = startFillAmount + i * (1 - startFillAmount) / count;
                 yield return new WaitForSeconds(.1f);
             }
 
@@ -321,12 +319,10 @@ public class MapRegenaration : MonoBehaviour
         }
         else if (curr.mapType == MapType.NORMAL)
         {
-            var jump = false;
-            jump = lastCode.isJump;
             // A straight begins half a unit past the last tap. After a jump, its first 2.5 units
             // are skipped.
             var pos = currPosGen + xDir * .5f;
-            if (jump)
+            if (lastCode.isJump)
             {
                 duration -= 2.5f;
                 pos += xDir * 2.5f;

@@ -545,9 +545,8 @@ public class PlayerController : MonoBehaviour
         // score)/totalActions; e.g. 50 actions and score -5 give 90%.
         perfectRate = Mathf.Clamp(((MapRegenaration.instance.totalActions + score) * 100f) / MapRegenaration.instance.totalActions, 0f, 100f);
         if (UIManager.isDebugMode && elapsedTime > 1f && nextAction != null) {
-            float time = elapsedTime;
-            string t1 = "midi - real: " + (nextAction.atTime - time).ToString("0.000");
-            string t2 = "audio - real: " + (UIManager.instance.musicAudioSource.time - time).ToString("0.000");
+            string t1 = "midi - real: " + (nextAction.atTime - elapsedTime).ToString("0.000");
+            string t2 = "audio - real: " + (UIManager.instance.musicAudioSource.time - elapsedTime).ToString("0.000");
             string t3 = "audio - midi: " + (UIManager.instance.musicAudioSource.time - nextAction.atTime).ToString("0.000");
 
             UILogView.Log(((int)perfectRate).ToString() + "% perfect" + "\n" + t1 + "\n" + t2 + "\n" + t3);
@@ -575,8 +574,6 @@ public class PlayerController : MonoBehaviour
     }
 
     private void Jump() {
-        Vector3 savePos = transform.position;
-
         float angle = player_efx_00.GetRotation2D() + 360 * (Random.Range(0, 2) == 0 ? 1 : -1);
         // Jump lasts 4 frames' worth of travel at 60 fps; each scale phase takes 40% of it.
         float time = (4f / (speed * 60));

@@ -94,8 +94,6 @@ public class PopupMesBox : MonoBehaviour
         if (index >= 0 && index < GameUIManager.userData.stages.Count)
         {
             Track preTrack = GameUIManager.userData.tracks[index];
-            // preStage is looked up but not read below.
-            Stage preStage = GameUIManager.userData.stages.FirstOrDefault(x => x.id == preTrack.id);
 
             title.text = "<size=" + subFontSize + ">You must get " + GameUIManager.GetRankToUnlockNewStage() + " stars of\n\n</size>\"" + preTrack.name.ToUpper() + "\"\n<size=" + subFontSize + ">to unlock it</size>";
             note.text = "\nWatch a video to unlock temporarily";

@@ -21,8 +21,7 @@ namespace CalneLor
 			this.dimension = dimension;
 			this.requestAdCallback = callback;
 
-			Guid guid = System.Guid.NewGuid();
-			this.uuid = guid.ToString();
+			this.uuid = Guid.NewGuid().ToString();
 		}
 
 		public string GetUUID() {
