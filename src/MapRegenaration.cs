@@ -373,12 +373,12 @@ public class MapRegenaration : MonoBehaviour
     /// random branch picks from index 1, so it needs at least two prefabs. Side alternates on
     /// trashCount, which only random prefabs increase.
     /// </summary>
-    void SpawnTrash(MapChild tf, int tIndex, int size, int xDir, bool isActive = true)
+    void SpawnTrash(MapChild map, int tIndex, int size, int xDir, bool isActive = true)
     {
         if (allTrashes.Count > 0 && tIndex != 0)
         {
             var lastTrash = allTrashes[allTrashes.Count - 1];
-            if (tf.transform.position.y - lastTrash.transform.position.y < 2.5f)
+            if (map.transform.position.y - lastTrash.transform.position.y < 2.5f)
                 return;
         }
 
@@ -388,25 +388,25 @@ public class MapRegenaration : MonoBehaviour
         trash.SetSize(size);
         if (random > 0)
         {
-            var rot = tf.GetRotateByType();
+            var rot = map.GetRotateByType();
             trashCount++;
             trash.SetFlip(xDir, 1);
             // -2 to 2 times 45 gives a tilt from -90 to 90 on top of the piece angle.
             trash.SetChildRotate(Random.Range(-2, 3) * 45 + rot);
             // Raises the decoration by a quarter of the extra length: scale 3 gives 0.5 units.
-            trash.SetChildPositionOffset((tf.transform.GetScaleY() - 1) * Vector3.up * .25f);
-            trash.transform.SetPosition(tf.transform.position);
+            trash.SetChildPositionOffset((map.transform.GetScaleY() - 1) * Vector3.up * .25f);
+            trash.transform.SetPosition(map.transform.position);
             trash.transform.SetRotation2D(rot);
         }
         else
         {
-            var rot = tf.transform.GetRotation2D();
+            var rot = map.transform.GetRotation2D();
             trash.transform.SetRotation2D(rot);
-            trash.transform.SetPosition(tf.transform.position);
+            trash.transform.SetPosition(map.transform.position);
         }
 
         trash.gameObject.SetActive(isActive);
-        tf.trash = trash.gameObject;
+        map.trash = trash.gameObject;
         allTrashes.Add(trash);
     }
 

@@ -259,8 +259,8 @@ public class PlayerController : MonoBehaviour
                     // Tilt is a multiple of (scaleFactor+2)*10 degrees between -2 and 2 steps, so
                     // later tilts are steeper.
                     int randRotate = Random.Range(-2, 3) * (scaleFactor + 2) * 10;
-                    int randType = Random.Range(0, 10) <= 5 ? 1 : 4;
-                    CameraFollow.instance.SetRotate(randRotate, randType);
+                    int randSmooth = Random.Range(0, 10) <= 5 ? 1 : 4;
+                    CameraFollow.instance.SetRotate(randRotate, randSmooth);
                 } else if (randFactor <= 6) {
                     CameraFollow.instance.SetZoom(3);
                 }

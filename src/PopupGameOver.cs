@@ -120,22 +120,22 @@ public class PopupGameOver : MonoBehaviour
                     PresentAdReward presentAdReward = buttonWatchAdsToReborn.GetComponent<PresentAdReward>();
                     // With ads removed the counter never moves and this stays false, so the free
                     // continue button is always shown.
-                    bool iAdIsReady = false;
+                    bool isAdReady = false;
                     if (!GameUIManager.userData.removedAds)
                     {
                         rebornCount++;
                         // Falls back to the "rewardedVideo" zone when the button has no zone id of
                         // its own.
                         if (presentAdReward != null && !string.IsNullOrEmpty(presentAdReward.zoneId))
-                            iAdIsReady = AdManager.instance.IsAdWithZoneIdReady(presentAdReward.zoneId);
+                            isAdReady = AdManager.instance.IsAdWithZoneIdReady(presentAdReward.zoneId);
                         else
-                            iAdIsReady = AdManager.instance.IsAdWithZoneIdReady("rewardedVideo");
+                            isAdReady = AdManager.instance.IsAdWithZoneIdReady("rewardedVideo");
                     }
 
                     // The advert continue is offered only when an advert is ready and enough
                     // continues have built up; otherwise the plain continue appears with the other
                     // buttons.
-                    if (iAdIsReady && rebornCount >= GameUIManager.GetMaxRebornCountToShowAds())
+                    if (isAdReady && rebornCount >= GameUIManager.GetMaxRebornCountToShowAds())
                     {
                         title.text += "\n<size=" + subFontSize + ">Need more " + (100 - process) + "% to get 3 stars</size>";
                         note.text = "Watch a video to continue from last checkpoint?";

@@ -494,10 +494,10 @@ public class UIManager : MonoBehaviour
             // dictionary enumerates first.
             if (allMusics.Count > maxMusics)
             {
-                var randomItem = allMusics.FirstOrDefault(x => x.Key != instance.defaultMusicName && x.Key != fileName);
-                if (randomItem.Key != null)
+                var itemToDrop = allMusics.FirstOrDefault(x => x.Key != instance.defaultMusicName && x.Key != fileName);
+                if (itemToDrop.Key != null)
                 {
-                    allMusics.Remove(randomItem.Key);
+                    allMusics.Remove(itemToDrop.Key);
                 }
             }
 
