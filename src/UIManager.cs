@@ -382,7 +382,7 @@ public class UIManager : MonoBehaviour
                     yield return GameUIManager.instance.GetContent<AudioClip>(GameUIManager.curTrack,
                         (content, status) =>
                         {
-                            if (content != null && status == 1)
+                            if (content != null && status == (int)AssetBundleStatus.Succeeded)
                             {
                                 clip = content as AudioClip;
 
