@@ -61,7 +61,7 @@ public class AssetBundlesHelper : MonoBehaviour
         if (string.IsNullOrEmpty(assetName))
         {
             UILogView.LogError("DoGetAsset: Error assetName NULL");
-            result(null, 6);
+            result(null, (int)AssetBundleStatus.AssetNull);
             yield break;
         }
 
@@ -89,7 +89,7 @@ public class AssetBundlesHelper : MonoBehaviour
                 if (elapsedTime >= timeOut)
                 {
                     UILogView.LogError("DoGetAsset: Error time out");
-                    result(null, 4);
+                    result(null, (int)AssetBundleStatus.TimeOut);
                     yield break;
                 }
 
@@ -104,9 +104,9 @@ public class AssetBundlesHelper : MonoBehaviour
                 // A host-name failure is reported as code 2 apart from other errors, which lets
                 // callers treat it as offline.
                 if (www.error.Contains("Couldn't resolve host name"))
-                    result(null, 2);
+                    result(null, (int)AssetBundleStatus.NotInternet);
                 else
-                    result(null, 3);
+                    result(null, (int)AssetBundleStatus.NotFound);
                 yield break;
             }
 
@@ -130,12 +130,12 @@ public class AssetBundlesHelper : MonoBehaviour
                             OnAssetDownloadProgress(1, startProcess, endProcess);
 
                         UILogView.Log("DoGetAsset: Done " + assetName + " ");
-                        result(request.asset, 1);
+                        result(request.asset, (int)AssetBundleStatus.Succeeded);
                     }
                     else
                     {
                         UILogView.LogError("DoGetAsset: Error " + assetName + " asset NULL");
-                        result(null, 6);
+                        result(null, (int)AssetBundleStatus.AssetNull);
                     }
                 }
                 else
@@ -203,7 +203,7 @@ public class AssetBundlesHelper : MonoBehaviour
                     if (elapsedTime >= timeOut)
                     {
                         UILogView.LogError("DoGetContent: Error time out");
-                        result(null, 4);
+                        result(null, (int)AssetBundleStatus.TimeOut);
                         yield break;
                     }
 
@@ -216,9 +216,9 @@ public class AssetBundlesHelper : MonoBehaviour
                 {
                     UILogView.LogError("DoGetContent: Error " + www.error);
                     if (www.error.Contains("Couldn't resolve host name"))
-                        result(null, 2);
+                        result(null, (int)AssetBundleStatus.NotInternet);
                     else
-                        result(null, 3);
+                        result(null, (int)AssetBundleStatus.NotFound);
                     yield break;
                 }
 
@@ -292,7 +292,7 @@ public class AssetBundlesHelper : MonoBehaviour
                 {
                     UILogView.LogError("LoadLocalContent: Error time out");
                     localWWW.Dispose();
-                    result(null, 4);
+                    result(null, (int)AssetBundleStatus.TimeOut);
                     yield break;
                 }
 
@@ -303,7 +303,7 @@ public class AssetBundlesHelper : MonoBehaviour
             {
                 UILogView.LogError("LoadLocalContent: Error " + fileName + " " + localWWW.error);
                 localWWW.Dispose();
-                result(null, 6);
+                result(null, (int)AssetBundleStatus.AssetNull);
                 yield break;
             }
 
@@ -319,13 +319,13 @@ public class AssetBundlesHelper : MonoBehaviour
                 if (clip.length > 0)
                 {
                     UILogView.Log("LoadLocalContent: Done " + fileName + " ");
-                    result(clip, 1);
+                    result(clip, (int)AssetBundleStatus.Succeeded);
                 }
                 else
                 {
                     UILogView.LogError("LoadLocalContent: Error Delete " + fileName + " ");
                     File.Delete(path);
-                    result(null, 6);
+                    result(null, (int)AssetBundleStatus.AssetNull);
                 }
             }
             else if (typeof(T) == typeof(byte[]))
@@ -335,22 +335,22 @@ public class AssetBundlesHelper : MonoBehaviour
                 if (byteArray.Length > 0)
                 {
                     UILogView.Log("LoadLocalContent: Done " + fileName + " ");
-                    result(byteArray, 1);
+                    result(byteArray, (int)AssetBundleStatus.Succeeded);
                 }
                 else
                 {
                     UILogView.LogError("LoadLocalContent: Error Delete " + fileName + " ");
                     File.Delete(path);
-                    result(null, 6);
+                    result(null, (int)AssetBundleStatus.AssetNull);
                 }
             }
             else
-                result(localWWW, 1);
+                result(localWWW, (int)AssetBundleStatus.Succeeded);
         }
         else
         {
             UILogView.LogError("LoadLocalContent: NotFound " + fileName + " ");
-            result(null, 6);
+            result(null, (int)AssetBundleStatus.AssetNull);
         }
         yield break;
     }
@@ -410,7 +410,7 @@ public class AssetBundlesHelper : MonoBehaviour
                 if (elapsedTime >= timeOut)
                 {
                     UILogView.LogError("DoGetAsset: Error time out");
-                    result(null, 4);
+                    result(null, (int)AssetBundleStatus.TimeOut);
                     yield break;
                 }
 
@@ -423,16 +423,16 @@ public class AssetBundlesHelper : MonoBehaviour
             {
                 UILogView.LogError("DoGetAssetBundle: Error " + www.error);
                 if (www.error.Contains("Couldn't resolve host name"))
-                    result(null, 2);
+                    result(null, (int)AssetBundleStatus.NotInternet);
                 else
-                    result(null, 3);
+                    result(null, (int)AssetBundleStatus.NotFound);
                 yield break;
             }
             
             if (www.isDone && www.assetBundle != null)
             {
                 UILogView.Log("DoGetAssetBundle: Done ");
-                result(www.assetBundle, 1);   
+                result(www.assetBundle, (int)AssetBundleStatus.Succeeded);   
             }
 
             else
